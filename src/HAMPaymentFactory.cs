@@ -1,0 +1,10 @@
+namespace Advanced.WebService.PaymentGateway
+{
+    public class HAMPaymentFactory : PaymentAuthorizationFactory
+    {
+        public override PaymentAuthorization PaymentAuthorization
+        {
+            get { return new HAMPaymentAuthorization(); }
+        }
+    }
+}

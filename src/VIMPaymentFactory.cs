@@ -1,0 +1,10 @@
+namespace Advanced.WebService.PaymentGateway
+{
+    public class VIMPaymentFactory : PaymentAuthorizationFactory
+    {
+        public override PaymentAuthorization PaymentAuthorization
+        {
+            get { return new VIMPaymentAuthorization(); }
+        }
+    }
+}
