@@ -1,0 +1,3 @@
+namespace Advanced.WebService.PaymentGateway.DataProvider.DB
+{
+}
