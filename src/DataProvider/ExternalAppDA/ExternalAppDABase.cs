@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using Advanced.WebService.PaymentGateway.DataProvider.DB;
 using Advanced.WebService.PaymentGateway.DataProvider.PaymentGatewayDA;
 
 namespace Advanced.WebService.PaymentGateway.DataProvider.ExternalAppDA
@@ -9,16 +10,9 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.ExternalAppDA
   /// <summary>
   /// The SQL both back-ends share; Oracle and SQLServer differ in provider and parameter marker.
   /// </summary>
-  public abstract class ExternalAppDABase : IExternalAppDA
+  public abstract class ExternalAppDABase : DbAccess, IExternalAppDA
   {
-    protected readonly string ConnectionString;
-    protected readonly string Schema;
-
-    protected ExternalAppDABase(string connectionString, string schema)
-    {
-      ConnectionString = connectionString;
-      Schema = schema;
-    }
+    protected ExternalAppDABase(string connectionString, string schema) : base(connectionString, schema) { }
 
     public IPaymentGatewayDA PaymentGatewayDA { get; set; }
     public string ExternalSource { get; set; }

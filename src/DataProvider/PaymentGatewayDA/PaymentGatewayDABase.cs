@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using Advanced.WebService.PaymentGateway.DataProvider.DB;
 
 
 namespace Advanced.WebService.PaymentGateway.DataProvider.PaymentGatewayDA
@@ -9,16 +10,9 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.PaymentGatewayDA
   /// <summary>
   /// The SQL both back-ends share; Oracle and SQLServer differ in provider and parameter marker.
   /// </summary>
-  public abstract class PaymentGatewayDABase : IPaymentGatewayDA
+  public abstract class PaymentGatewayDABase : DbAccess, IPaymentGatewayDA
   {
-    protected readonly string ConnectionString;
-    protected readonly string Schema;
-
-    protected PaymentGatewayDABase(string connectionString, string schema)
-    {
-      ConnectionString = connectionString;
-      Schema = schema;
-    }
+    protected PaymentGatewayDABase(string connectionString, string schema) : base(connectionString, schema) { }
 
     public virtual int CreateLogEntry(int portalID, string key, string customer, string account, string type, string callCode, string thirdParty, string resultCode, string browserInfo, double amount, int parentTransaction, string extReference, string extSource) { throw new NotImplementedException(); }
     public virtual Dictionary<string, string> GetResponseCodes(string thirdParty, int portalID, string lang) { throw new NotImplementedException(); }

@@ -1,3 +1,0 @@
-namespace Advanced.WebService.PaymentGateway.DataProvider.DB
-{
-}
