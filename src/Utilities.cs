@@ -1,42 +1,118 @@
 using System;
 using System.Collections.Specialized;
+using System.Net;
+using System.Net.Mail;
+using System.Security;
+using System.Text;
+using System.Web;
 
 namespace Advanced.WebService.PaymentGateway
 {
   public static class Utilities
   {
-    public static string JustDigits(string value) { throw new NotImplementedException(); }
-    public static string[] ExpiryMonthYear(string expiry) { throw new NotImplementedException(); }
-    public static string BuildQueryString(NameValueCollection values) { throw new NotImplementedException(); }
-    public static NameValueCollection ParseQueryString(string query) { throw new NotImplementedException(); }
-    public static string NameValueCollectionToString(NameValueCollection values) { throw new NotImplementedException(); }
-    public static string EncodeSpecialCharacters(string value) { throw new NotImplementedException(); }
-    public static void SendEmail(SendEmailParameter parameter) { throw new NotImplementedException(); }
-  }
+    /// <summary>
+    /// The digits of value, everything else dropped ("(555) 123-4567" gives "5551234567").
+    /// </summary>
+    public static string JustDigits(string value)
+    {
+      if (value == null) return null;
+      StringBuilder digits = new StringBuilder();
+      foreach (char c in value)
+      {
+        if (char.IsDigit(c)) digits.Append(c);
+      }
+      return digits.ToString();
+    }
 
-  public class SendEmailParameter
-  {
-    public string Body { get; set; }
-    public string FromAddress { get; set; }
-    public string ToAddress { get; set; }
-    public string Subject { get; set; }
-    public string SMTPHost { get; set; }
-    public string SMTPUser { get; set; }
-    public string SMTPPassword { get; set; }
-    public string SMTPDomain { get; set; }
-    public int SMTPPort { get; set; }
-    public bool UseDefaultCredentials { get; set; }
-  }
+    /// <summary>
+    /// Splits an expiry date ("MMYY", "MM/YY", "MMYYYY", "MM/YYYY") into [0] month, [1] year as given.
+    /// </summary>
+    public static string[] ExpiryMonthYear(string expiry)
+    {
+      string digits = JustDigits(expiry) ?? "";
+      // An odd digit count means a one-digit month ("MYY", "MYYYY").
+      int monthLength = digits.Length % 2 == 1 ? 1 : 2;
+      if (digits.Length < monthLength) return new string[] { digits.PadLeft(2, '0'), "" };
+      return new string[] { digits.Substring(0, monthLength).PadLeft(2, '0'), digits.Substring(monthLength) };
+    }
 
-  public static class Resources
-  {
-    public static string CreditCardPaymentConfirmationTemplate { get { throw new NotImplementedException(); } }
-    public static string ECheckPaymentConfirmationTemplate { get { throw new NotImplementedException(); } }
-  }
+    /// <summary>
+    /// "key=value&amp;key=value" with keys and values URL-encoded.
+    /// </summary>
+    public static string BuildQueryString(NameValueCollection values)
+    {
+      StringBuilder query = new StringBuilder();
+      foreach (string key in values.AllKeys)
+      {
+        if (query.Length > 0) query.Append('&');
+        query.Append(HttpUtility.UrlEncode(key)).Append('=').Append(HttpUtility.UrlEncode(values[key]));
+      }
+      return query.ToString();
+    }
 
-  public class Encryptor
-  {
-    public string DecryptValue(string value) { throw new NotImplementedException(); }
-    public string EncryptValue(string value, string key) { throw new NotImplementedException(); }
+    /// <summary>
+    /// The pairs of "key=value&amp;key=value", URL-decoded; a pair is split at its first '='.
+    /// </summary>
+    public static NameValueCollection ParseQueryString(string query)
+    {
+      NameValueCollection values = new NameValueCollection();
+      if (string.IsNullOrEmpty(query)) return values;
+      foreach (string pair in query.Split('&'))
+      {
+        if (pair.Length == 0) continue;
+        int index = pair.IndexOf('=');
+        string key = index < 0 ? pair : pair.Substring(0, index);
+        string value = index < 0 ? "" : pair.Substring(index + 1);
+        values.Add(HttpUtility.UrlDecode(key), HttpUtility.UrlDecode(value));
+      }
+      return values;
+    }
+
+    /// <summary>
+    /// "key=value, key=value" for the logs.
+    /// </summary>
+    public static string NameValueCollectionToString(NameValueCollection values)
+    {
+      if (values == null) return "";
+      StringBuilder text = new StringBuilder();
+      foreach (string key in values.AllKeys)
+      {
+        if (text.Length > 0) text.Append(", ");
+        text.Append(key).Append('=').Append(values[key]);
+      }
+      return text.ToString();
+    }
+
+    /// <summary>
+    /// Escapes &amp; &lt; &gt; " ' for use in XML text.
+    /// </summary>
+    public static string EncodeSpecialCharacters(string value)
+    {
+      return SecurityElement.Escape(value);
+    }
+
+    /// <summary>
+    /// Sends the message through SmtpClient. The configuration's mailSettings come first: when they name a
+    /// pickup directory the message goes there; otherwise the parameter's SMTP server and credentials are used.
+    /// </summary>
+    public static void SendEmail(SendEmailParameter parameter)
+    {
+      using (MailMessage message = new MailMessage(parameter.FromAddress, parameter.ToAddress, parameter.Subject, parameter.Body))
+      using (SmtpClient client = new SmtpClient())
+      {
+        if (client.DeliveryMethod != SmtpDeliveryMethod.SpecifiedPickupDirectory
+            || string.IsNullOrEmpty(client.PickupDirectoryLocation))
+        {
+          client.DeliveryMethod = SmtpDeliveryMethod.Network;
+          client.Host = parameter.SMTPHost;
+          client.Port = parameter.SMTPPort;
+          if (parameter.UseDefaultCredentials)
+            client.UseDefaultCredentials = true;
+          else
+            client.Credentials = new NetworkCredential(parameter.SMTPUser, parameter.SMTPPassword, parameter.SMTPDomain);
+        }
+        client.Send(message);
+      }
+    }
   }
 }
