@@ -4,7 +4,6 @@ using System.Net;
 using System.Net.Mail;
 using System.Security;
 using System.Text;
-using System.Web;
 
 namespace Advanced.WebService.PaymentGateway
 {
@@ -45,7 +44,7 @@ namespace Advanced.WebService.PaymentGateway
       foreach (string key in values.AllKeys)
       {
         if (query.Length > 0) query.Append('&');
-        query.Append(HttpUtility.UrlEncode(key)).Append('=').Append(HttpUtility.UrlEncode(values[key]));
+        query.Append(WebUtility.UrlEncode(key)).Append('=').Append(WebUtility.UrlEncode(values[key]));
       }
       return query.ToString();
     }
@@ -63,7 +62,7 @@ namespace Advanced.WebService.PaymentGateway
         int index = pair.IndexOf('=');
         string key = index < 0 ? pair : pair.Substring(0, index);
         string value = index < 0 ? "" : pair.Substring(index + 1);
-        values.Add(HttpUtility.UrlDecode(key), HttpUtility.UrlDecode(value));
+        values.Add(WebUtility.UrlDecode(key), WebUtility.UrlDecode(value));
       }
       return values;
     }
