@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.Net;
+using System.Net.Configuration;
 using System.Net.Mail;
 using System.Security;
 using System.Text;
@@ -92,22 +94,28 @@ namespace Advanced.WebService.PaymentGateway
 
     /// <summary>
     /// Sends the message through SmtpClient. The configuration's mailSettings come first: when they name a
-    /// pickup directory the message goes there; otherwise the parameter's SMTP server and credentials are used.
+    /// pickup directory the message is written there; otherwise the parameter's SMTP server and credentials
+    /// are used. The section is read here because Mono's SmtpClient does not apply its delivery method.
     /// </summary>
     public static void SendEmail(SendEmailParameter parameter)
     {
+      SmtpSection smtp = ConfigurationManager.GetSection("system.net/mailSettings/smtp") as SmtpSection;
       using (MailMessage message = new MailMessage(parameter.FromAddress, parameter.ToAddress, parameter.Subject, parameter.Body))
       using (SmtpClient client = new SmtpClient())
       {
-        if (client.DeliveryMethod != SmtpDeliveryMethod.SpecifiedPickupDirectory
-            || string.IsNullOrEmpty(client.PickupDirectoryLocation))
+        if (smtp != null && smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory
+            && !string.IsNullOrEmpty(smtp.SpecifiedPickupDirectory.PickupDirectoryLocation))
+        {
+          client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+          client.PickupDirectoryLocation = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation;
+        }
+        else
         {
           client.DeliveryMethod = SmtpDeliveryMethod.Network;
           client.Host = parameter.SMTPHost;
           client.Port = parameter.SMTPPort;
-          if (parameter.UseDefaultCredentials)
-            client.UseDefaultCredentials = true;
-          else
+          // Default credentials are the client's own (none are set); Mono refuses UseDefaultCredentials = true.
+          if (!parameter.UseDefaultCredentials)
             client.Credentials = new NetworkCredential(parameter.SMTPUser, parameter.SMTPPassword, parameter.SMTPDomain);
         }
         client.Send(message);
