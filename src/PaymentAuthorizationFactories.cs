@@ -29,7 +29,7 @@ namespace Advanced.WebService.PaymentGateway
 				case "PUS":
 					return new PUSPaymentFactory();
 				case "TF":
-					return new TransFirstPaymentFactory();
+					return new MockTransFirstPaymentFactory();
 				case "VIM":
 					return new VIMPaymentFactory();
 				case "FIS":
