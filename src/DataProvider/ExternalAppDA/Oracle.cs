@@ -8,6 +8,11 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.ExternalAppDA
 
     protected override string Marker { get { return ":"; } }
 
+    protected override ExternalAppDABase OnConnection(string connectionString)
+    {
+      return new Oracle(connectionString, Schema);
+    }
+
     protected override DbConnection CreateNativeConnection(string connectionString)
     {
       return new System.Data.OracleClient.OracleConnection(connectionString);
