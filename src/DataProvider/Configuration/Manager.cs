@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 
 namespace Advanced.WebService.PaymentGateway.DataProvider.Configuration
 {
@@ -8,11 +9,26 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.Configuration
   /// </summary>
   public static class Manager
   {
-    public static string GetCollectionMode(string extSource) { throw new NotImplementedException(); }
-    public static bool AreSerializedObjectsLogged() { throw new NotImplementedException(); }
-    public static int GetTimeout() { throw new NotImplementedException(); }
-    public static double GetDefaultFeeAmount() { throw new NotImplementedException(); }
-    public static bool IsPFPDualAuthorization() { throw new NotImplementedException(); }
-    public static bool UseSeparateUrlsForCOandREAccounts { get { throw new NotImplementedException(); } }
+    /// <summary>CSI's collection mode for the external source: setting "CollectionMode.&lt;source&gt;", else "CollectionMode".</summary>
+    public static string GetCollectionMode(string extSource)
+    {
+      return ConfigurationManager.AppSettings["CollectionMode." + (extSource ?? "").Trim()] ?? ConfigurationManager.AppSettings["CollectionMode"];
+    }
+
+    public static bool AreSerializedObjectsLogged() { return Flag("AreSerializedObjectsLogged"); }
+
+    /// <summary>The processors' HTTP timeout in milliseconds.</summary>
+    public static int GetTimeout() { return int.Parse(ConfigurationManager.AppSettings["Timeout"], CultureInfo.InvariantCulture); }
+
+    public static double GetDefaultFeeAmount() { return double.Parse(ConfigurationManager.AppSettings["DefaultFeeAmount"], CultureInfo.InvariantCulture); }
+
+    public static bool IsPFPDualAuthorization() { return Flag("IsPFPDualAuthorization"); }
+
+    public static bool UseSeparateUrlsForCOandREAccounts { get { return Flag("UseSeparateUrlsForCOandREAccounts"); } }
+
+    private static bool Flag(string name)
+    {
+      return "true".Equals(ConfigurationManager.AppSettings[name], StringComparison.OrdinalIgnoreCase);
+    }
   }
 }
