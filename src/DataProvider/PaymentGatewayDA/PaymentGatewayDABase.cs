@@ -24,7 +24,7 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.PaymentGatewayDA
       try
       {
         string sql = "INSERT INTO " + T("PAY006") + " (PortalID, C_CUSTOMER, C_ACCOUNT, C_TYPE, T_DATETIME, C_CALLCODE, C_THIRDPARTY, " +
-          "C_CONTROLCODE, Y_AMOUNT, C_BROWSERINFO, I_PARENTTRANS, C_EXTREFERENCE, C_EXTSOURCE) VALUES (" +
+          "C_CONTROLCODE, C_BROWSERINFO, Y_AMOUNT, I_PARENTTRANS, C_EXTREFERENCE, C_EXTSOURCE) VALUES (" +
           P("portalID") + ", " + P("customer") + ", " + P("account") + ", " + P("type") + ", " + P("now") + ", " + P("callCode") + ", " +
           P("thirdParty") + ", " + P("resultCode") + ", " + P("browserInfo") + ", " + P("amount") + ", " + P("parent") + ", " +
           P("extReference") + ", " + P("extSource") + ") RETURNING I_PAY006PK";
