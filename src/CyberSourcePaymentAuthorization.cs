@@ -1354,6 +1354,46 @@ namespace Advanced.WebService.PaymentGateway
             return ret;
         }
 
+        public override PaymentAuthorizationReturn RefundPayment()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn ProcessRecurringCheck(RecurringPaymentParameter eCheckPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn DeleteCCRecurringToken(CreditCardPaymentParameter CreditCardPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn UpdateCheckRecurringToken(ECheckPaymentParameter eCheckPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn DeleteCheckRecurringToken(ECheckPaymentParameter eCheckPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn GetAuthorizationCode()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn ProcessReturn(ProcessPayment input)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn GetTransactionStatus(int portalId, string origTransactionId)
+        {
+            throw new NotImplementedException();
+        }
+
         #endregion
         #endregion
 

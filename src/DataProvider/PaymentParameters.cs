@@ -63,6 +63,7 @@ namespace Advanced.WebService.PaymentGateway.DataProvider
     public string Address { get; set; }
     public string City { get; set; }
     public string County { get; set; }
+    public string Country { get; set; }
     public string State { get; set; }
     public string ZIPCode { get; set; }
     public string eMail { get; set; }
