@@ -11,7 +11,7 @@ namespace CyberSource.Clients
 {
     public static class SoapClient
     {
-        const string ACCEPT = "100", MISSING = "101", INVALID = "102";
+        const string ACCEPT = "100", MISSING = "101", INVALID = "102", EXPIRED = "202", BAD_ACCOUNT = "231";
 
         class Capture { public string Token; public decimal Open; }
         class Profile { public Card Card; public Check Check; }
@@ -46,7 +46,8 @@ namespace CyberSource.Clients
                     return new ReplyMessage
                     {
                         decision = "REJECT",
-                        reasonCode = missing.Count > 0 ? MISSING : INVALID,
+                        reasonCode = missing.Count > 0 ? MISSING : invalid.Contains("card_accountNumber") ? BAD_ACCOUNT
+                            : invalid.Contains("card_expirationYear") ? EXPIRED : INVALID,
                         missingField = missing.Count > 0 ? missing.ToArray() : null,
                         invalidField = invalid.Count > 0 ? invalid.ToArray() : null
                     };

@@ -15,7 +15,7 @@ public class CyberSourceTests
     return new CreditCardPaymentParameter
     {
       PortalID = 3, Key = "CS-TEST-KEY", ThirdParty = "CS", CustomerNumber = "100001", AccountNumber = "01",
-      ExternalSource = "WEB", BrowserInfo = "xunit", TransactionCode = "PAY", CardType = "VIS", Amount = 25.00,
+      ExternalSource = "01", BrowserInfo = "xunit", TransactionCode = "PAY", CardType = "VIS", Amount = 25.00,
       CardHolderName = TestCrypto.Encrypt("Jane Doe"), CreditCardNumber = TestCrypto.Encrypt(number),
       ExpiryDate = TestCrypto.Encrypt(expiry)
     };
@@ -44,7 +44,7 @@ public class CyberSourceTests
     PaymentAuthorizationReturn ret = CS().ProcessECheck(new ECheckPaymentParameter
     {
       PortalID = 3, Key = "CS-TEST-KEY", ThirdParty = "CS", CustomerNumber = "100001", AccountNumber = "01",
-      ExternalSource = "WEB", BrowserInfo = "xunit", TransactionCode = "PAY", Amount = 40.00, Name = "Jane Doe",
+      ExternalSource = "01", BrowserInfo = "xunit", TransactionCode = "PAY", Amount = 40.00, Name = "Jane Doe",
       RoutingNumber = "021000021", CheckAccountNumber = "123456789", CheckNumber = "1001"
     });
     Assert.True(ret.WasApproved, ret.ResultText);
@@ -66,14 +66,18 @@ public class CyberSourceTests
   [Fact]
   public void VoidCreditsTheChargeOnce()
   {
-    PaymentAuthorizationReturn paid = CS().ProcessCreditCard(Card("5555555555554444", Expiry));
+    CreditCardPaymentParameter card = Card("5555555555554444", Expiry);
+    card.InsertUTL045 = true;
+    PaymentAuthorizationReturn paid = CS().ProcessCreditCard(card);
     TransactionVoidParameter credit = new TransactionVoidParameter
     {
-      PortalID = 3, Key = "CS-TEST-KEY", ThirdParty = "CS", ExternalSource = "WEB", BrowserInfo = "xunit",
-      TransactionID = paid.AdditionalData, Token = paid.AdditionalData2, Amount = 25.00
+      PortalID = 3, Key = "CS-TEST-KEY", ThirdParty = "CS", ExternalSource = "01", BrowserInfo = "xunit",
+      TransactionID = paid.AdditionalData, Token = paid.AdditionalData2, Amount = 25.00,
+      PK_UTL045 = Convert.ToInt32(TestDb.Scalar("SELECT I_UTL045PK FROM cis.UTL045 WHERE C_EXTREFERENCE = @p0", paid.AdditionalData))
     };
     PaymentAuthorizationReturn ret = CS().VoidPayment(credit);
     Assert.True(ret.WasApproved, ret.ResultText);
+    Assert.Equal("Y", TestDb.Scalar("SELECT L_VOIDED FROM cis.UTL045 WHERE I_UTL045PK = @p0", credit.PK_UTL045));
     Assert.False(CS().VoidPayment(credit).WasApproved);
   }
 
@@ -92,7 +96,7 @@ public class CyberSourceTests
     PaymentAuthorizationReturn charged = CS().ProcessRecurringCreditCard(new RecurringPaymentParameter
     {
       PortalID = 3, Key = "CS-TEST-KEY", ThirdParty = "CS", CustomerNumber = "100001", AccountNumber = "01",
-      ExternalSource = "WEB", BrowserInfo = "xunit", TransactionCode = "PAY", Amount = 12.50,
+      ExternalSource = "01", BrowserInfo = "xunit", TransactionCode = "PAY", Amount = 12.50,
       RecurringID = created.AdditionalData
     });
     Assert.True(charged.WasApproved, charged.ResultText);
