@@ -256,6 +256,11 @@ namespace Advanced.WebService.PaymentGateway
                                 pay.AdditionalData = ls_transid;
                                 pay.AuthCode = ls_authcode;
                             }
+                            else
+                            {
+                                // Without a transaction ID the status alone decides; no status is a failure.
+                                pay.ResultCode = ll_return == string.Empty ? "-999" : ll_return;
+                            }
 
                             //*******************************
                             //  Retrieve the result

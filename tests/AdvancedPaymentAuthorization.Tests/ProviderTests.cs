@@ -30,7 +30,7 @@ public class ProviderTests
       PaymentAuthorizationReturn r = new MockTransFirstPaymentFactory().PaymentAuthorization.ProcessRecurringCreditCard(p);
       Assert.True(r.WasApproved, r.ResultText);
       Assert.True(p.TransactionID > 0);
-      Assert.Contains(" : Approval log entry created", r.ResultText);
+      Assert.Equal("T-12345", TestDb.Scalar("SELECT c_extreference FROM pay006 WHERE i_parenttrans = @p0 AND c_type = 'A' AND c_controlcode = '0'", p.TransactionID));
       Assert.Equal(-21.5m, TestDb.Scalar("SELECT y_amount FROM cis.utl045 WHERE i_transactionid = @p0 AND c_extreference = 'T-12345'", p.TransactionID));
     }
     finally
