@@ -1,0 +1,22 @@
+using System.Configuration;
+using System.Reflection;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+[assembly: Xunit.TestFramework("TestHost", "AdvancedPaymentAuthorization.Tests")]
+
+/// <summary>
+/// On Mono, the first use of System.Web (HttpUtility, which the processors' submitters call) puts the web
+/// configuration system in place of the test's App.config, and outside a web host it finds no appSettings.
+/// This runs before any test: it lets System.Web make its change, then puts the App.config system back.
+/// </summary>
+public class TestHost : XunitTestFramework
+{
+  public TestHost(IMessageSink messageSink) : base(messageSink)
+  {
+    FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+    object appConfig = configSystem == null ? null : configSystem.GetValue(null);
+    System.Web.HttpUtility.UrlEncode(string.Empty);
+    if (appConfig != null) configSystem.SetValue(null, appConfig);
+  }
+}
