@@ -1350,6 +1350,36 @@ namespace Advanced.WebService.PaymentGateway
             return returnValue;
         }
 
+        public override PaymentAuthorizationReturn RefundPayment()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn DeleteCCRecurringToken(CreditCardPaymentParameter CreditCardPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn DeleteCheckRecurringToken(ECheckPaymentParameter eCheckPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn GetAuthorizationCode()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn ProcessReturn(ProcessPayment input)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn GetTransactionStatus(int portalId, string origTransactionId)
+        {
+            throw new NotImplementedException();
+        }
+
         #endregion
     }
 }

@@ -8,7 +8,7 @@ using System.Diagnostics;
 using Advanced.WebService.PaymentGateway.DataProvider.Configuration;
 using Advanced.WebService.PaymentGateway.DataProvider;
 
-namespace Advanced.WebService.PaymentGateway.Http
+namespace Advanced.WebService.PaymentGateway.Http.Paymentus
 {
    public class Submitter
    {
@@ -87,6 +87,14 @@ namespace Advanced.WebService.PaymentGateway.Http
          }
 
          return oRes;
+      }
+
+      /// <summary>
+      /// Posts a profile request the same way as a payment; PaymentResponseType names the profile response.
+      /// </summary>
+      public object Submit_CreateProfile()
+      {
+         return Submit();
       }
    }
 }
