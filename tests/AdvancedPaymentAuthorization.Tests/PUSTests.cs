@@ -1,12 +1,34 @@
+using System.Configuration;
+using System.Reflection;
 using Advanced.WebService.PaymentGateway;
 using Advanced.WebService.PaymentGateway.DataProvider;
 using Xunit;
 
 /// <summary>
-/// Paymentus through its factory on sample portal 4, against the stand-in pus.ashx on the host.
+/// Paymentus through its factory on sample portal 4, against the stand-in pus.ashx on the host. Runs alone:
+/// it swaps the process's configuration system (below), which other classes read meanwhile.
 /// </summary>
+[CollectionDefinition("PUS", DisableParallelization = true)]
+[Collection("PUS")]
 public class PUSTests
 {
+  /// <summary>
+  /// On Mono the first HttpUtility call (the submitter's) swaps the configuration system for the web one,
+  /// which has no appSettings outside a web host; make that swap happen now and put a client one back.
+  /// </summary>
+  static PUSTests()
+  {
+    System.Web.HttpUtility.UrlEncode("<init/>");
+    ReloadConfiguration();
+  }
+
+  /// <summary>A fresh client configuration system re-reads the test's config file (Mono's RefreshSection does not).</summary>
+  private static void ReloadConfiguration()
+  {
+    typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
+      System.Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
+  }
+
   private static PaymentAuthorization Pus { get { return new PUSPaymentFactory().PaymentAuthorization; } }
 
   private static CreditCardPaymentParameter Card(string number, string expiry, string customer = "100001")
@@ -14,7 +36,7 @@ public class PUSTests
     return new CreditCardPaymentParameter
     {
       PortalID = 4, Key = "PUS-TEST-KEY", ThirdParty = "PUS", CustomerNumber = customer, AccountNumber = "01",
-      CardHolderName = TestCrypto.Encrypt("Pat Payer"), CreditCardNumber = TestCrypto.Encrypt(number),
+      ExternalSource = "01", CardHolderName = TestCrypto.Encrypt("Pat Payer"), CreditCardNumber = TestCrypto.Encrypt(number),
       ExpiryDate = TestCrypto.Encrypt(expiry), CVV2 = TestCrypto.Encrypt("123"), CardType = "VISA",
       Address = "1 Main St", City = "Springfield", State = "IL", ZIPCode = "62701-0001", PhoneNumber = "(217) 555-0100",
       TransactionCode = "PAY", Amount = 25.00
@@ -48,6 +70,32 @@ public class PUSTests
     Assert.Equal("0", r.ResultCode);
     Assert.Equal("25.00", r.ResultValue);
     Assert.False(string.IsNullOrEmpty(r.AdditionalData));
+    Assert.DoesNotContain("accounts)", r.ResultText);
+  }
+
+  [Fact]
+  public void SeparateUrlsSendCommercialAndResidentialAccountsToUrl3AndUrl4()
+  {
+    UseSeparateUrls("true");
+    try
+    {
+      Assert.Contains("(CO accounts)", Pus.ProcessCreditCard(Card("4111111111111111", "1230", "100002")).ResultText);
+      Assert.Contains("(RE accounts)", Pus.ProcessCreditCard(Card("4111111111111111", "1230", "100001")).ResultText);
+    }
+    finally
+    {
+      UseSeparateUrls("false");
+    }
+  }
+
+  /// <summary>Writes the setting into the test's own config file (bin) and reloads it.</summary>
+  private static void UseSeparateUrls(string value)
+  {
+    Configuration config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap
+      { ExeConfigFilename = System.AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
+    config.AppSettings.Settings["UseSeparateUrlsForCOandREAccounts"].Value = value;
+    config.Save();
+    ReloadConfiguration();
   }
 
   [Fact]
