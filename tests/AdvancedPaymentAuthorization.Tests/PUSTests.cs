@@ -1,34 +1,15 @@
-using System.Configuration;
-using System.Reflection;
 using Advanced.WebService.PaymentGateway;
 using Advanced.WebService.PaymentGateway.DataProvider;
 using Xunit;
 
 /// <summary>
 /// Paymentus through its factory on sample portal 4, against the stand-in pus.ashx on the host. Runs alone:
-/// it swaps the process's configuration system (below), which other classes read meanwhile.
+/// it changes a setting of the process (TestHost.SetAppSetting), which other classes read meanwhile.
 /// </summary>
 [CollectionDefinition("PUS", DisableParallelization = true)]
 [Collection("PUS")]
 public class PUSTests
 {
-  /// <summary>
-  /// On Mono the first HttpUtility call (the submitter's) swaps the configuration system for the web one,
-  /// which has no appSettings outside a web host; make that swap happen now and put a client one back.
-  /// </summary>
-  static PUSTests()
-  {
-    System.Web.HttpUtility.UrlEncode("<init/>");
-    ReloadConfiguration();
-  }
-
-  /// <summary>A fresh client configuration system re-reads the test's config file (Mono's RefreshSection does not).</summary>
-  private static void ReloadConfiguration()
-  {
-    typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
-      System.Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
-  }
-
   private static PaymentAuthorization Pus { get { return new PUSPaymentFactory().PaymentAuthorization; } }
 
   private static CreditCardPaymentParameter Card(string number, string expiry, string customer = "100001")
@@ -76,7 +57,7 @@ public class PUSTests
   [Fact]
   public void SeparateUrlsSendCommercialAndResidentialAccountsToUrl3AndUrl4()
   {
-    UseSeparateUrls("true");
+    TestHost.SetAppSetting("UseSeparateUrlsForCOandREAccounts", "true");
     try
     {
       Assert.Contains("(CO accounts)", Pus.ProcessCreditCard(Card("4111111111111111", "1230", "100002")).ResultText);
@@ -84,18 +65,8 @@ public class PUSTests
     }
     finally
     {
-      UseSeparateUrls("false");
+      TestHost.SetAppSetting("UseSeparateUrlsForCOandREAccounts", "false");
     }
-  }
-
-  /// <summary>Writes the setting into the test's own config file (bin) and reloads it.</summary>
-  private static void UseSeparateUrls(string value)
-  {
-    Configuration config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap
-      { ExeConfigFilename = System.AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
-    config.AppSettings.Settings["UseSeparateUrlsForCOandREAccounts"].Value = value;
-    config.Save();
-    ReloadConfiguration();
   }
 
   [Fact]

@@ -16,7 +16,21 @@ public class TestHost : XunitTestFramework
   {
     FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
     object appConfig = configSystem == null ? null : configSystem.GetValue(null);
-    System.Web.HttpUtility.UrlEncode(string.Empty);
+    System.Web.HttpUtility.UrlEncode("<init/>");
     if (appConfig != null) configSystem.SetValue(null, appConfig);
+  }
+
+  /// <summary>
+  /// Writes a setting into the test's own config file and reloads it with a fresh client configuration
+  /// system (Mono's RefreshSection does not re-read it). Callers put the value back afterwards.
+  /// </summary>
+  public static void SetAppSetting(string key, string value)
+  {
+    Configuration config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap
+      { ExeConfigFilename = System.AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
+    config.AppSettings.Settings[key].Value = value;
+    config.Save();
+    typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
+      System.Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
   }
 }
