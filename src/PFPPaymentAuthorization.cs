@@ -1818,6 +1818,33 @@ namespace Advanced.WebService.PaymentGateway
         }
         #endregion "RefundPayment"
 
+        #region "Operations Payflow Pro does not offer"
+        public override PaymentAuthorizationReturn RefundPayment () {
+            throw new NotImplementedException();
+        }
+        public override PaymentAuthorizationReturn ProcessRecurringCheck ( RecurringPaymentParameter eCheckPayment ) {
+            throw new NotImplementedException();
+        }
+        public override PaymentAuthorizationReturn DeleteCCRecurringToken ( CreditCardPaymentParameter CreditCardPayment ) {
+            throw new NotImplementedException();
+        }
+        public override PaymentAuthorizationReturn CreateCheckRecurringToken ( ECheckPaymentParameter eCheckPayment ) {
+            throw new NotImplementedException();
+        }
+        public override PaymentAuthorizationReturn UpdateCheckRecurringToken ( ECheckPaymentParameter eCheckPayment ) {
+            throw new NotImplementedException();
+        }
+        public override PaymentAuthorizationReturn DeleteCheckRecurringToken ( ECheckPaymentParameter eCheckPayment ) {
+            throw new NotImplementedException();
+        }
+        public override PaymentAuthorizationReturn GetAuthorizationCode () {
+            throw new NotImplementedException();
+        }
+        public override PaymentAuthorizationReturn GetTransactionStatus ( int portalId, string origTransactionId ) {
+            throw new NotImplementedException();
+        }
+        #endregion "Operations Payflow Pro does not offer"
+
         #region "GetAuthorizationType"
         public override Advanced.WebService.PaymentGateway.DataProvider.PaymentAuthorizationReturn GetAuthorizationType () {
             DataUtilities.WriteLog("PFPPaymentAuthorization::GetAuthorizationType parameters: <no parameters>", TraceEventType.Information, "Information");
