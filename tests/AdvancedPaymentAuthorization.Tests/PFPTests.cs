@@ -1,0 +1,135 @@
+using System.Collections.Generic;
+using Advanced.WebService.PaymentGateway;
+using Advanced.WebService.PaymentGateway.DataProvider;
+using Xunit;
+
+/// <summary>Payflow Pro (sample portal 2) through its factory, on the in-process SDK stand-in.</summary>
+public class PFPTests
+{
+  private const int Portal = 2;
+  private const string Key = "PFP-TEST-KEY";
+  private const string Source = "01";
+
+  private static PaymentAuthorization Pfp { get { return new PFPPaymentFactory().PaymentAuthorization; } }
+
+  private static CreditCardPaymentParameter Card(string number, string cvv2 = "123")
+  {
+    return new CreditCardPaymentParameter {
+      PortalID = Portal, Key = Key, ThirdParty = "PFP", ExternalSource = Source, CustomerNumber = "100001",
+      AccountNumber = "01", TransactionCode = "CC", Amount = 25.00, ZIPCode = "12345", Address = "1 Main St",
+      CreditCardNumber = TestCrypto.Encrypt(number), ExpiryDate = TestCrypto.Encrypt("1230"),
+      CardHolderName = TestCrypto.Encrypt("Pat Payer"), CVV2 = TestCrypto.Encrypt(cvv2) };
+  }
+
+  private static PaymentAuthorizationReturn Void(string pnref)
+  {
+    return Pfp.VoidPayment(new TransactionVoidParameter {
+      PortalID = Portal, Key = Key, ThirdParty = "PFP", ExternalSource = Source, TransactionID = pnref, Amount = 25.00 });
+  }
+
+  [Fact]
+  public void SaleOfAValidCardIsApproved()
+  {
+    PaymentAuthorizationReturn r = Pfp.ProcessCreditCard(Card("4111111111111111"));
+    Assert.True(r.WasApproved, r.ResultText);
+    Assert.Equal("0", r.ResultCode);
+    Assert.False(string.IsNullOrEmpty(r.AdditionalData));
+    Assert.False(string.IsNullOrEmpty(r.AuthCode));
+  }
+
+  [Fact]
+  public void SaleOfACardFailingLuhnIsDeclined()
+  {
+    PaymentAuthorizationReturn r = Pfp.ProcessCreditCard(Card("4111111111111112"));
+    Assert.False(r.WasApproved);
+    Assert.Equal("23", r.ResultCode);
+  }
+
+  [Fact]
+  public void ECheckSaleIsApproved()
+  {
+    PaymentAuthorizationReturn r = Pfp.ProcessECheck(new ECheckPaymentParameter {
+      PortalID = Portal, Key = Key, ThirdParty = "PFP", ExternalSource = Source, CustomerNumber = "100001",
+      AccountNumber = "01", TransactionCode = "CK", Amount = 30.00, Name = "Pat Payer", CheckType = "1",
+      RoutingNumber = "011000015", CheckAccountNumber = "123456789", CheckNumber = "1001", SS = "123456789" });
+    Assert.True(r.WasApproved, r.ResultText);
+    Assert.False(string.IsNullOrEmpty(r.AdditionalData));
+  }
+
+  [Fact]
+  public void VoidOfASettledSaleIsCredited()
+  {
+    // a sale settles at once: the inquiry leads to a credit (a void of it would be refused)
+    PaymentAuthorizationReturn sale = Pfp.ProcessCreditCard(Card("4111111111111111"));
+    PaymentAuthorizationReturn r = Void(sale.AdditionalData);
+    Assert.True(r.WasApproved, r.ResultText);
+    Assert.NotEqual(sale.AdditionalData, r.AdditionalData);
+  }
+
+  [Fact]
+  public void VoidOfAnUnsettledAuthorizationIsVoided()
+  {
+    // the token's zero-amount authorization stays unsettled: the inquiry leads to a void (a credit would be refused)
+    PaymentAuthorizationReturn token = Pfp.CreateCCRecurringToken(Card("4111111111111111"));
+    Assert.True(Void(token.ResultValue).WasApproved);
+    Assert.False(Void(token.ResultValue).WasApproved);
+  }
+
+  [Fact]
+  public void VoidOfAnUnknownReferenceFails()
+  {
+    Assert.False(Void("PNOSUCHREF01").WasApproved);
+  }
+
+  [Fact]
+  public void TokenCreateValidatesTheCard()
+  {
+    PaymentAuthorizationReturn r = Pfp.CreateCCRecurringToken(Card("4111111111111111"));
+    Assert.True(r.WasApproved, r.ResultText);
+    Assert.False(string.IsNullOrEmpty(r.ResultValue));
+    Assert.False(Pfp.CreateCCRecurringToken(Card("4111111111111112")).WasApproved);
+  }
+
+  [Fact]
+  public void RecurringSaleReferencesTheToken()
+  {
+    string token = Pfp.CreateCCRecurringToken(Card("5555555555554444")).ResultValue;
+    RecurringPaymentParameter p = new RecurringPaymentParameter {
+      PortalID = Portal, Key = Key, ThirdParty = "PFP", ExternalSource = Source, CustomerNumber = "100001",
+      AccountNumber = "01", TransactionCode = "CC", Amount = 12.50, RecurringID = token };
+    PaymentAuthorizationReturn r = Pfp.ProcessRecurringCreditCard(p);
+    Assert.True(r.WasApproved, r.ResultText);
+    Assert.False(string.IsNullOrEmpty(r.AuthCode));
+    p.RecurringID = "PNOSUCHREF01";
+    Assert.False(Pfp.ProcessRecurringCreditCard(p).WasApproved);
+  }
+
+  private static PaymentAuthorizationReturn Return(params string[] posted)
+  {
+    double id = DataUtilities.GetCounter(Portal, Key, Source);
+    string[] stored = { "C_CUSTOMER", "100001", "C_ACCOUNT", "01", "C_BROWSERINFO", "token", "C_USERID", "web",
+      "L_INSERTUTL045", "true", "C_TRANSCODE", "CC" };
+    for (int i = 0; i < stored.Length; i += 2) DataUtilities.AddParameter(Portal, Key, Source, id, stored[i], stored[i + 1]);
+    List<PaymentParameterList> values = new List<PaymentParameterList>();
+    for (int i = 0; i < posted.Length; i += 2) values.Add(new PaymentParameterList { Key = posted[i], Value = posted[i + 1] });
+    return Pfp.ProcessReturn(new ProcessPayment {
+      PortalID = Portal, Key = Key, ExternalSource = Source, UniqueId = id, Amount = 40.00, TransactionID = 1,
+      AuthorizationValues = values });
+  }
+
+  [Fact]
+  public void HostedPageReturnApproved()
+  {
+    PaymentAuthorizationReturn r = Return("result", "0", "pnref", "PRETURN00001", "authcode", "123456");
+    Assert.True(r.WasApproved, r.ResultText);
+    Assert.Equal("PRETURN00001", r.AdditionalData);
+  }
+
+  [Fact]
+  public void HostedPageReturnDeclinedWithoutAuthCode()
+  {
+    PaymentAuthorizationReturn r = Return("result", "12", "pnref", "PRETURN00002");
+    Assert.False(r.WasApproved);
+    Assert.Equal("12", r.ResultCode);
+  }
+}
