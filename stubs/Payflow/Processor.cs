@@ -36,8 +36,8 @@ namespace PayPal.Payments.Transactions
 
         Entry orig = null;
         if (t.OrigId != null && (!Ledger.TryGetValue(t.OrigId, out orig) || (t.TrxType != "I" && orig.Result != 0)))
-          return Fail(19, "Original transaction ID not found");
-        if (orig == null && t.TrxType != "A" && t.TrxType != "S") return Fail(19, "Original transaction ID not found");
+          return NotFound();
+        if (orig == null && t.TrxType != "A" && t.TrxType != "S") return NotFound();
 
         decimal amount = t.Invoice != null && t.Invoice.Amt != null ? t.Invoice.Amt.Value : 0m;
         switch (t.TrxType)
@@ -116,6 +116,14 @@ namespace PayPal.Payments.Transactions
     private static TransactionResponse Fail(int result, string respMsg)
     {
       return new TransactionResponse { Result = result, RespMsg = respMsg };
+    }
+
+    /// <summary>No approved transaction by that PNREF (an inquiry's OrigResult stays empty, not null).</summary>
+    private static TransactionResponse NotFound()
+    {
+      TransactionResponse r = Fail(19, "Original transaction ID not found");
+      r.OrigResult = "";
+      return r;
     }
 
     private static string Format(DateTime? when)
