@@ -1993,7 +1993,7 @@ namespace Advanced.WebService.PaymentGateway
 
                         try {
                             // Update the transaction status
-                            if ( result != string.Empty && pnref != string.Empty && authcode != string.Empty ) {
+                            if ( result != string.Empty ) {
                                 returnValue.ResultCode = result;
                                 returnValue.AdditionalData = pnref;
                                 returnValue.AuthCode = authcode;

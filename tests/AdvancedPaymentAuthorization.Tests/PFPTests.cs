@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using Advanced.WebService.PaymentGateway;
 using Advanced.WebService.PaymentGateway.DataProvider;
 using Xunit;
@@ -21,10 +23,16 @@ public class PFPTests
       CardHolderName = TestCrypto.Encrypt("Pat Payer"), CVV2 = TestCrypto.Encrypt(cvv2) };
   }
 
-  private static PaymentAuthorizationReturn Void(string pnref)
+  private static PaymentAuthorizationReturn Void(string pnref, int pkUtl045 = 0)
   {
     return Pfp.VoidPayment(new TransactionVoidParameter {
-      PortalID = Portal, Key = Key, ThirdParty = "PFP", ExternalSource = Source, TransactionID = pnref, Amount = 25.00 });
+      PortalID = Portal, Key = Key, ThirdParty = "PFP", ExternalSource = Source, TransactionID = pnref, Amount = 25.00,
+      PK_UTL045 = pkUtl045 });
+  }
+
+  private static object Utl045(string column, string pnref)
+  {
+    return TestDb.Scalar("SELECT " + column + " FROM cis.UTL045 WHERE C_EXTREFERENCE = @p0", pnref);
   }
 
   [Fact]
@@ -46,6 +54,37 @@ public class PFPTests
   }
 
   [Fact]
+  public void DualAuthorizationCapturesAndVoidsAFailingCvv2()
+  {
+    // the setting is off in App.config (and Mono does not re-read a changed one): run the path in an
+    // application domain whose configuration turns it on
+    string config = Path.Combine(Path.GetTempPath(), "pfp-dual.config");
+    File.WriteAllText(config, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
+      .Replace("key=\"IsPFPDualAuthorization\" value=\"false\"", "key=\"IsPFPDualAuthorization\" value=\"true\"")
+      .Replace("AdvancedPaymentAuthorization.log", "pfp-dual.log"));
+    AppDomain domain = AppDomain.CreateDomain("dual", null,
+      new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+    try
+    {
+      domain.DoCallBack(DualAuthorization);
+      // a passing CVV2 is captured; a failing one is voided (void result 0) and not approved
+      Assert.Equal("True | 0 False True", domain.GetData("result"));
+    }
+    finally
+    {
+      AppDomain.Unload(domain);
+    }
+  }
+
+  private static void DualAuthorization()
+  {
+    PaymentAuthorizationReturn captured = Pfp.ProcessCreditCard(Card("4111111111111111"));
+    PaymentAuthorizationReturn voided = Pfp.ProcessCreditCard(Card("4111111111111111", "12"));
+    AppDomain.CurrentDomain.SetData("result", string.Format("{0} | {1} {2} {3}", captured.WasApproved,
+      voided.ResultCode, voided.WasApproved, voided.ResultText.Contains("voided")));
+  }
+
+  [Fact]
   public void ECheckSaleIsApproved()
   {
     PaymentAuthorizationReturn r = Pfp.ProcessECheck(new ECheckPaymentParameter {
@@ -60,10 +99,13 @@ public class PFPTests
   public void VoidOfASettledSaleIsCredited()
   {
     // a sale settles at once: the inquiry leads to a credit (a void of it would be refused)
-    PaymentAuthorizationReturn sale = Pfp.ProcessCreditCard(Card("4111111111111111"));
-    PaymentAuthorizationReturn r = Void(sale.AdditionalData);
+    CreditCardPaymentParameter card = Card("4111111111111111");
+    card.InsertUTL045 = true;
+    PaymentAuthorizationReturn sale = Pfp.ProcessCreditCard(card);
+    PaymentAuthorizationReturn r = Void(sale.AdditionalData, Convert.ToInt32(Utl045("I_UTL045PK", sale.AdditionalData)));
     Assert.True(r.WasApproved, r.ResultText);
     Assert.NotEqual(sale.AdditionalData, r.AdditionalData);
+    Assert.Equal("Y", Utl045("L_VOIDED", sale.AdditionalData));
   }
 
   [Fact]
@@ -120,16 +162,20 @@ public class PFPTests
   [Fact]
   public void HostedPageReturnApproved()
   {
-    PaymentAuthorizationReturn r = Return("result", "0", "pnref", "PRETURN00001", "authcode", "123456");
+    string pnref = "R" + Guid.NewGuid().ToString("N").Substring(0, 11);
+    PaymentAuthorizationReturn r = Return("result", "0", "pnref", pnref, "authcode", "123456");
     Assert.True(r.WasApproved, r.ResultText);
-    Assert.Equal("PRETURN00001", r.AdditionalData);
+    Assert.Equal(pnref, r.AdditionalData);
+    Assert.Equal(40.00m, Math.Abs(Convert.ToDecimal(Utl045("Y_AMOUNT", pnref))));
   }
 
   [Fact]
   public void HostedPageReturnDeclinedWithoutAuthCode()
   {
-    PaymentAuthorizationReturn r = Return("result", "12", "pnref", "PRETURN00002");
+    string pnref = "R" + Guid.NewGuid().ToString("N").Substring(0, 11);
+    PaymentAuthorizationReturn r = Return("result", "12", "pnref", pnref);
     Assert.False(r.WasApproved);
     Assert.Equal("12", r.ResultCode);
+    Assert.Null(Utl045("I_UTL045PK", pnref));
   }
 }
