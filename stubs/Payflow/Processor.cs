@@ -73,20 +73,20 @@ namespace PayPal.Payments.Transactions
     private static TransactionResponse Charge(BaseTransaction t, BaseTender tender, decimal amount)
     {
       if (amount < 0 || (amount == 0 && t.TrxType != "A"))
-        return Record(Declined(t, tender, amount, 4, "Invalid amount"));
+        return Record(NewEntry(t, tender, amount, 4, "Invalid amount"));
 
       BillTo billTo = t.Invoice != null ? t.Invoice.BillTo : null;
       CreditCard card = tender == null ? null : tender.Payment as CreditCard;
       CheckPayment check = tender == null ? null : tender.Payment as CheckPayment;
       if (card != null)
       {
-        if (!Luhn(card.Acct)) return Record(Declined(t, tender, amount, 23, "Invalid account number"));
-        if (!ExpiryNotPast(card.ExpDate)) return Record(Declined(t, tender, amount, 24, "Invalid expiration date"));
+        if (!Luhn(card.Acct)) return Record(NewEntry(t, tender, amount, 23, "Invalid account number"));
+        if (!ExpiryNotPast(card.ExpDate)) return Record(NewEntry(t, tender, amount, 24, "Invalid expiration date"));
       }
       else if (check == null || !AllDigits(check.Micr))
-        return Record(Declined(t, tender, amount, 23, "Invalid account number"));
+        return Record(NewEntry(t, tender, amount, 23, "Invalid account number"));
 
-      Entry e = Declined(t, tender, amount, 0, "Approved");
+      Entry e = NewEntry(t, tender, amount, 0, "Approved");
       e.AuthCode = card != null ? Codes.Next(100000, 1000000).ToString(CultureInfo.InvariantCulture) : null;
       e.DateToSettle = DateTime.Now;
       if (t.TrxType == "S") e.SettleDate = DateTime.Now;
@@ -100,7 +100,7 @@ namespace PayPal.Payments.Transactions
       return r;
     }
 
-    private static Entry Declined(BaseTransaction t, BaseTender tender, decimal amount, int result, string respMsg)
+    private static Entry NewEntry(BaseTransaction t, BaseTender tender, decimal amount, int result, string respMsg)
     {
       return new Entry { TrxType = t.TrxType, Result = result, RespMsg = respMsg, Amount = amount, Tender = tender };
     }
