@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Advanced.WebService.PaymentGateway;
 using Advanced.WebService.PaymentGateway.DataProvider;
 using Xunit;
 
-/// <summary>Payflow Pro (sample portal 2) through its factory, on the in-process SDK stand-in.</summary>
+/// <summary>Payflow Pro (sample portal 2) through its factory, on the in-process SDK stand-in. Runs with the
+/// other classes that change a setting (TestHost.SetAppSetting).</summary>
+[Collection("Settings")]
 public class PFPTests
 {
   private const int Portal = 2;
@@ -56,32 +57,20 @@ public class PFPTests
   [Fact]
   public void DualAuthorizationCapturesAndVoidsAFailingCvv2()
   {
-    // the setting is off in App.config (and Mono does not re-read a changed one): run the path in an
-    // application domain whose configuration turns it on
-    string config = Path.Combine(Path.GetTempPath(), "pfp-dual.config");
-    File.WriteAllText(config, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
-      .Replace("key=\"IsPFPDualAuthorization\" value=\"false\"", "key=\"IsPFPDualAuthorization\" value=\"true\"")
-      .Replace("AdvancedPaymentAuthorization.log", "pfp-dual.log"));
-    AppDomain domain = AppDomain.CreateDomain("dual", null,
-      new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+    TestHost.SetAppSetting("IsPFPDualAuthorization", "true");
     try
     {
-      domain.DoCallBack(DualAuthorization);
       // a passing CVV2 is captured; a failing one is voided (void result 0) and not approved
-      Assert.Equal("True | 0 False True", domain.GetData("result"));
+      Assert.True(Pfp.ProcessCreditCard(Card("4111111111111111")).WasApproved);
+      PaymentAuthorizationReturn voided = Pfp.ProcessCreditCard(Card("4111111111111111", "12"));
+      Assert.Equal("0", voided.ResultCode);
+      Assert.False(voided.WasApproved);
+      Assert.Contains("voided", voided.ResultText);
     }
     finally
     {
-      AppDomain.Unload(domain);
+      TestHost.SetAppSetting("IsPFPDualAuthorization", "false");
     }
-  }
-
-  private static void DualAuthorization()
-  {
-    PaymentAuthorizationReturn captured = Pfp.ProcessCreditCard(Card("4111111111111111"));
-    PaymentAuthorizationReturn voided = Pfp.ProcessCreditCard(Card("4111111111111111", "12"));
-    AppDomain.CurrentDomain.SetData("result", string.Format("{0} | {1} {2} {3}", captured.WasApproved,
-      voided.ResultCode, voided.WasApproved, voided.ResultText.Contains("voided")));
   }
 
   [Fact]

@@ -6,8 +6,7 @@ using Xunit;
 /// Paymentus through its factory on sample portal 4, against the stand-in pus.ashx on the host. Runs alone:
 /// it changes a setting of the process (TestHost.SetAppSetting), which other classes read meanwhile.
 /// </summary>
-[CollectionDefinition("PUS", DisableParallelization = true)]
-[Collection("PUS")]
+[Collection("Settings")]
 public class PUSTests
 {
   private static PaymentAuthorization Pus { get { return new PUSPaymentFactory().PaymentAuthorization; } }

@@ -34,3 +34,7 @@ public class TestHost : XunitTestFramework
       System.Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
   }
 }
+
+/// <summary>The test classes that change a setting run one after another, apart from the rest.</summary>
+[Xunit.CollectionDefinition("Settings", DisableParallelization = true)]
+public class SettingsCollection { }
