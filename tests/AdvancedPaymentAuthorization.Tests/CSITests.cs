@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Reflection;
 using Advanced.WebService.PaymentGateway;
 using Advanced.WebService.PaymentGateway.DataProvider;
 using Xunit;
@@ -10,6 +12,15 @@ public class CSITests
   const int Portal = 1;
   const string Key = "CSI-TEST-KEY";
   static readonly string Expiry = DateTime.Now.AddYears(2).ToString("MMyy");
+
+  // Mono: the first SOAP client makes System.Web swap its web configuration system into ConfigurationManager,
+  // which outside a web host reads no App.config; let that happen once, then put a client system back.
+  static CSITests()
+  {
+    new Advanced.WebService.PaymentGateway.CSIProcessingGateway.ProcessingGateway();
+    typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
+      Activator.CreateInstance(Type.GetType("System.Configuration.ClientConfigurationSystem, System.Configuration"), true));
+  }
 
   static PaymentAuthorization Csi { get { return new CSIPaymentFactory().PaymentAuthorization; } }
 
@@ -67,6 +78,8 @@ public class CSITests
   [Fact]
   public void FeeIsQuotedAndLogged()
   {
+    const string logged = "SELECT COUNT(*) FROM pay006 WHERE c_callcode = 'FEE' AND c_controlcode = '0' AND y_amount = 3.00";
+    int before = Count(logged);
     PaymentAuthorizationReturn r = Csi.ProcessFee(new PaymentFeeParameter
     {
       PortalID = Portal, Key = Key, ThirdParty = "CSI", CustomerNumber = "100001", AccountNumber = "01",
@@ -74,7 +87,7 @@ public class CSITests
     });
     Assert.True(r.WasApproved, r.ResultText);
     Assert.Equal(3.00, double.Parse(r.ResultValue));
-    Assert.Equal(1, Count("SELECT COUNT(*) FROM pay006 WHERE c_callcode = 'FEE' AND c_controlcode = '0' AND y_amount = 3.00"));
+    Assert.Equal(before + 1, Count(logged));
   }
 
   [Fact]
