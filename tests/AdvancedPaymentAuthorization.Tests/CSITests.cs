@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
-using System.Reflection;
 using Advanced.WebService.PaymentGateway;
 using Advanced.WebService.PaymentGateway.DataProvider;
 using Xunit;
@@ -12,15 +10,6 @@ public class CSITests
   const int Portal = 1;
   const string Key = "CSI-TEST-KEY";
   static readonly string Expiry = DateTime.Now.AddYears(2).ToString("MMyy");
-
-  // Mono: the first SOAP client makes System.Web swap its web configuration system into ConfigurationManager,
-  // which outside a web host reads no App.config; let that happen once, then put a client system back.
-  static CSITests()
-  {
-    new Advanced.WebService.PaymentGateway.CSIProcessingGateway.ProcessingGateway();
-    typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null,
-      Activator.CreateInstance(Type.GetType("System.Configuration.ClientConfigurationSystem, System.Configuration"), true));
-  }
 
   static PaymentAuthorization Csi { get { return new CSIPaymentFactory().PaymentAuthorization; } }
 
