@@ -1404,6 +1404,31 @@ namespace Advanced.WebService.PaymentGateway
 			return rValue;
 		}
 		#endregion
+		public override PaymentAuthorizationReturn RefundPayment()
+		{
+			throw new NotImplementedException();
+		}
+
+		public override PaymentAuthorizationReturn ProcessRecurringCheck(DataProvider.RecurringPaymentParameter eCheckPayment)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override PaymentAuthorizationReturn DeleteCCRecurringToken(DataProvider.CreditCardPaymentParameter CreditCardPayment)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override PaymentAuthorizationReturn DeleteCheckRecurringToken(DataProvider.ECheckPaymentParameter eCheckPayment)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override PaymentAuthorizationReturn GetAuthorizationCode()
+		{
+			throw new NotImplementedException();
+		}
+
 		private DataProvider.ECheckPaymentProfile ReadECheckProfile(DataProvider.ECheckPaymentParameter eCheckPayment)
 		{
 			int checkProfileId = 0;

@@ -393,6 +393,66 @@ namespace Advanced.WebService.PaymentGateway
             return output;
         }
 
+        public override PaymentAuthorizationReturn ProcessECheck(ECheckPaymentParameter eCheckPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn RefundPayment()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn ProcessRecurringCreditCard(RecurringPaymentParameter CreditCardPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn ProcessRecurringCheck(RecurringPaymentParameter eCheckPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn CreateCCRecurringToken(CreditCardPaymentParameter CreditCardPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn UpdateCCRecurringToken(CreditCardPaymentParameter CreditCardPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn DeleteCCRecurringToken(CreditCardPaymentParameter CreditCardPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn CreateCheckRecurringToken(ECheckPaymentParameter eCheckPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn UpdateCheckRecurringToken(ECheckPaymentParameter eCheckPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn DeleteCheckRecurringToken(ECheckPaymentParameter eCheckPayment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn GetAuthorizationCode()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override PaymentAuthorizationReturn GetTransactionStatus(int portalId, string origTransactionId)
+        {
+            throw new NotImplementedException();
+        }
+
         public override PaymentAuthorizationReturn FixMissingUTL045Recs(int PortalID, string Key, DateTime MinDate, DateTime MaxDate, string TransactionCode)
         {
             StringBuilder msg = new StringBuilder()

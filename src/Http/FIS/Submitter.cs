@@ -20,7 +20,7 @@ namespace Advanced.WebService.PaymentGateway.Http.FIS
             NameValueCollection values = null;
             try
             {
-                Boolean booleanObjectsLogged = Configuration.Manager.AreSerializedObjectsLogged();
+                Boolean booleanObjectsLogged = DataProvider.Configuration.Manager.AreSerializedObjectsLogged();
 
                 //************************************************************************
                 //  Create an HTTP request.
