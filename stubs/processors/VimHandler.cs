@@ -2,6 +2,8 @@
 // form field, decides it from what it carries and answers an XML txn reply.
 using System;
 using System.Globalization;
+using System.IO;
+using System.Text;
 using System.Threading;
 using System.Web;
 using System.Xml;
@@ -19,7 +21,9 @@ namespace Stubs.Processors
     public void ProcessRequest(HttpContext context)
     {
       context.Response.ContentType = "text/xml";
-      context.Response.Write(Answer(context.Request.Form["xmldata"]));
+      // The form is read from the body: Request.Form would refuse the XML as a potentially dangerous value.
+      string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+      context.Response.Write(Answer(HttpUtility.ParseQueryString(body)["xmldata"]));
     }
 
     public static string Answer(string xmldata)

@@ -8,7 +8,7 @@ public class FISTests
 {
   const int Portal = 7;
   const string Key = "FIS-TEST-KEY";
-  const string Source = "00";
+  const string Source = "02";
 
   static PaymentAuthorization FIS { get { return new FISPaymentFactory().PaymentAuthorization; } }
 
