@@ -1380,11 +1380,6 @@ namespace Advanced.WebService.PaymentGateway
 									bDatabaseUpdated = false;  //FALSE IF LOG FAILS	
 								}
 							}
-							else
-							{
-								rValue.ResultCode = "-5";
-								rValue.ResultText = string.Format("{0}. {1}", Strings.LOG_ENTRY_S_FAIL, Strings.PAYMENT_NOT_APPROVED);
-							}
 							#endregion
 
 						}  //END IF IsValid from parameters check

@@ -99,6 +99,23 @@ public class FISTests
   }
 
   [Fact]
+  public void UnreachableProcessorIsASubmitError()
+  {
+    object sale = TestDb.Scalar("SELECT c_url1 FROM paymentgatewayconnection WHERE portalid = 7");
+    object status = TestDb.Scalar("SELECT c_url5 FROM paymentgatewayconnection WHERE portalid = 7");
+    TestDb.Execute("UPDATE paymentgatewayconnection SET c_url1 = @p0, c_url5 = @p0 WHERE portalid = 7", "http://127.0.0.1:1/fis");
+    try
+    {
+      Assert.Equal("-2", FIS.ProcessCreditCard(Card(Portal, Key, "FIS", "4111111111111111")).ResultCode);
+      Assert.Equal("-2", FIS.GetTransactionStatus(Portal, "1").ResultCode);
+    }
+    finally
+    {
+      TestDb.Execute("UPDATE paymentgatewayconnection SET c_url1 = @p0, c_url5 = @p1 WHERE portalid = 7", sale, status);
+    }
+  }
+
+  [Fact]
   public void ReturnApproved()
   {
     PaymentAuthorizationReturn r = FIS.ProcessReturn(Return(Portal, Key, "transactionid", "FIS-901", "returncode", "0",

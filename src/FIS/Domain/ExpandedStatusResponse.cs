@@ -27,9 +27,9 @@
       /// </summary>
       public static ExpandedStatusResponse Build(NameValueCollection data)
       {
+        if (data == null) return null ;
         ExpandedStatusResponse esr = new ExpandedStatusResponse() ;
-        // A null collection throws here; a repeated key arrives as one comma-joined value, which
-        // would fail numeric parsing.
+        // A repeated key arrives as one comma-joined value, which would fail numeric parsing.
         foreach (string key in data.AllKeys)
         {
           switch (key.ToLower())

@@ -20,6 +20,7 @@
       /// </summary>
       public static Response Build(NameValueCollection data)
       {
+        if (data == null) return null ;
         Response email = new Response() ;
         foreach (string key in data.AllKeys)
         {
