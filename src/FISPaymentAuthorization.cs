@@ -1380,11 +1380,6 @@ namespace Advanced.WebService.PaymentGateway
 									bDatabaseUpdated = false;  //FALSE IF LOG FAILS	
 								}
 							}
-							else
-							{
-								rValue.ResultCode = "-5";
-								rValue.ResultText = string.Format("{0}. {1}", Strings.LOG_ENTRY_S_FAIL, Strings.PAYMENT_NOT_APPROVED);
-							}
 							#endregion
 
 						}  //END IF IsValid from parameters check
@@ -1404,6 +1399,31 @@ namespace Advanced.WebService.PaymentGateway
 			return rValue;
 		}
 		#endregion
+		public override PaymentAuthorizationReturn RefundPayment()
+		{
+			throw new NotImplementedException();
+		}
+
+		public override PaymentAuthorizationReturn ProcessRecurringCheck(DataProvider.RecurringPaymentParameter eCheckPayment)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override PaymentAuthorizationReturn DeleteCCRecurringToken(DataProvider.CreditCardPaymentParameter CreditCardPayment)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override PaymentAuthorizationReturn DeleteCheckRecurringToken(DataProvider.ECheckPaymentParameter eCheckPayment)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override PaymentAuthorizationReturn GetAuthorizationCode()
+		{
+			throw new NotImplementedException();
+		}
+
 		private DataProvider.ECheckPaymentProfile ReadECheckProfile(DataProvider.ECheckPaymentParameter eCheckPayment)
 		{
 			int checkProfileId = 0;
