@@ -72,6 +72,8 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.DB
         DataSet ds = new DataSet();
         DataTable table = new DataTable("Table");
         using (DbDataReader reader = cmd.ExecuteReader()) table.Load(reader);
+        // column names as the callers read them (PostgreSQL returns unquoted names in lower case)
+        foreach (DataColumn column in table.Columns) column.ColumnName = column.ColumnName.ToUpperInvariant();
         ds.Tables.Add(table);
         return ds;
       }

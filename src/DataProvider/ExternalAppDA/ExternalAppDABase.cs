@@ -95,8 +95,8 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.ExternalAppDA
 
     public virtual DataSet GetUTL045Recs(DateTime from, DateTime to)
     {
-      return Upper(Fill("SELECT " + UTL045Columns + " FROM " + T("UTL045") + " WHERE T_DATE >= " + P("fromDate")
-        + " AND T_DATE <= " + P("toDate"), "fromDate", from, "toDate", to));
+      return Fill("SELECT " + UTL045Columns + " FROM " + T("UTL045") + " WHERE T_DATE >= " + P("fromDate")
+        + " AND T_DATE <= " + P("toDate"), "fromDate", from, "toDate", to);
     }
 
     public virtual string GetAccountType(string customer, string account)
@@ -134,9 +134,9 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.ExternalAppDA
     /// <summary>The account's latest payment in UTL045 that is not voided.</summary>
     public virtual DataSet GetLastPaymentFromUTL045(int portalID, string customer, string account)
     {
-      return Upper(Fill("SELECT " + UTL045Columns + " FROM " + T("UTL045") + " WHERE C_CUSTOMER = " + P("customer")
+      return Fill("SELECT " + UTL045Columns + " FROM " + T("UTL045") + " WHERE C_CUSTOMER = " + P("customer")
         + " AND C_ACCOUNT = " + P("account") + " AND L_VOIDED = 'N' ORDER BY T_DATE DESC, I_UTL045PK DESC" + Latest,
-        "customer", customer, "account", account));
+        "customer", customer, "account", account);
     }
 
     /// <summary>The account's latest payment (a credit) in the billing history.</summary>
@@ -165,15 +165,15 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.ExternalAppDA
     {
       List<object> args = new List<object> { "customer", customer, "account", account };
       args.AddRange(filterArgs);
-      return Upper(Fill("SELECT I_BIF956PK, C_CUSTOMER, C_ACCOUNT, C_TRANSCODE, C_DESCRIPTION, Y_AMOUNT, D_DATE FROM " + T("BIF956")
+      return Fill("SELECT I_BIF956PK, C_CUSTOMER, C_ACCOUNT, C_TRANSCODE, C_DESCRIPTION, Y_AMOUNT, D_DATE FROM " + T("BIF956")
         + " WHERE C_CUSTOMER = " + P("customer") + " AND C_ACCOUNT = " + P("account") + filter
-        + " ORDER BY D_DATE DESC, I_BIF956PK DESC" + Latest, args.ToArray()));
+        + " ORDER BY D_DATE DESC, I_BIF956PK DESC" + Latest, args.ToArray());
     }
 
     public virtual DataSet GetLastPaymentPKFromUTL045(string customer, string account)
     {
-      return Upper(Fill("SELECT I_UTL045PK FROM " + T("UTL045") + " WHERE C_CUSTOMER = " + P("customer") + " AND C_ACCOUNT = "
-        + P("account") + " ORDER BY T_DATE DESC, I_UTL045PK DESC" + Latest, "customer", customer, "account", account));
+      return Fill("SELECT I_UTL045PK FROM " + T("UTL045") + " WHERE C_CUSTOMER = " + P("customer") + " AND C_ACCOUNT = "
+        + P("account") + " ORDER BY T_DATE DESC, I_UTL045PK DESC" + Latest, "customer", customer, "account", account);
     }
 
     /// <summary>Whether this payment (same account, code and amount) was already posted today and not voided.</summary>
@@ -225,13 +225,6 @@ namespace Advanced.WebService.PaymentGateway.DataProvider.ExternalAppDA
     private static string Flag(bool value)
     {
       return value ? "Y" : "N";
-    }
-
-    /// <summary>Column names as the callers read them (PostgreSQL returns them lower case).</summary>
-    private static DataSet Upper(DataSet ds)
-    {
-      foreach (DataColumn column in ds.Tables[0].Columns) column.ColumnName = column.ColumnName.ToUpperInvariant();
-      return ds;
     }
   }
 }
