@@ -41,14 +41,22 @@ public class FISTests
     };
   }
 
+  /// <summary>The amount of the UTL045 row a payment posted under the reference; the row is removed.</summary>
+  internal static object Utl045(string reference)
+  {
+    object amount = TestDb.Scalar("SELECT y_amount FROM cis.utl045 WHERE c_extreference = @p0", reference);
+    TestDb.Execute("DELETE FROM cis.utl045 WHERE c_extreference = @p0", reference);
+    return amount;
+  }
+
   [Fact]
   public void CardApproved()
   {
     PaymentAuthorizationReturn r = FIS.ProcessCreditCard(Card(Portal, Key, "FIS", "4111111111111111"));
     Assert.True(r.WasApproved, r.ResultText);
+    Assert.Equal(-10.5m, Utl045(r.AdditionalData));
     Assert.Equal("0", r.ResultCode);
     Assert.NotEmpty(r.AuthCode);
-    Assert.NotEmpty(r.AdditionalData);
   }
 
   [Fact]
@@ -70,7 +78,7 @@ public class FISTests
       Amount = 20, FeeAmount = 0.5, InsertUTL045 = true
     });
     Assert.True(r.WasApproved, r.ResultText);
-    Assert.NotEmpty(r.AdditionalData);
+    Assert.Equal(-20m, Utl045(r.AdditionalData));
   }
 
   [Fact]
@@ -83,14 +91,16 @@ public class FISTests
       AccountNumber = "01", Notes = "a:b:c:SETTLE-7", TransactionCode = "PAY", BrowserInfo = "test", ExternalSource = Source,
       Amount = 15, FeeAmount = 1, InsertUTL045 = true
     });
+    Utl045(sale.AdditionalData);
     Assert.True(r.WasApproved, r.ResultText);
-    Assert.NotEqual(sale.AdditionalData, r.AdditionalData);
+    Assert.Equal(-15m, Utl045(r.AdditionalData));
   }
 
   [Fact]
   public void StatusOfAnApprovedPayment()
   {
     PaymentAuthorizationReturn sale = FIS.ProcessCreditCard(Card(Portal, Key, "FIS", "4111111111111111"));
+    Utl045(sale.AdditionalData);
     PaymentAuthorizationReturn r = FIS.GetTransactionStatus(Portal, sale.AdditionalData);
     Assert.True(r.WasApproved, r.ResultText);
     Assert.Equal("1111", r.ResultCode);
@@ -120,6 +130,7 @@ public class FISTests
   {
     PaymentAuthorizationReturn r = FIS.ProcessReturn(Return(Portal, Key, "transactionid", "FIS-901", "returncode", "0",
       "returnmessage", "APPROVED", "processorauthcode", "A1B2C3"));
+    Assert.Equal(-10.5m, Utl045("FIS-901"));
     Assert.True(r.WasApproved, r.ResultText);
     Assert.Equal("0", r.ResultCode);
     Assert.Equal("A1B2C3", r.AuthCode);

@@ -15,9 +15,9 @@ public class VIMTests
   {
     PaymentAuthorizationReturn r = VIM.ProcessCreditCard(FISTests.Card(Portal, Key, "VIM", "4111111111111111"));
     Assert.True(r.WasApproved, r.ResultText);
+    Assert.Equal(-10.5m, FISTests.Utl045(r.AdditionalData));
     Assert.Equal("0", r.ResultCode);
     Assert.NotEmpty(r.AuthCode);
-    Assert.NotEmpty(r.AdditionalData);
   }
 
   [Fact]
@@ -33,9 +33,9 @@ public class VIMTests
   {
     PaymentAuthorizationReturn r = VIM.ProcessReturn(FISTests.Return(Portal, Key, "ssl_result", "0",
       "ssl_result_message", "APPROVAL", "ssl_approval_code", "CVI123", "ssl_txn_id", "131226A901"));
+    Assert.Equal(-10.5m, FISTests.Utl045("131226A901"));
     Assert.True(r.WasApproved, r.ResultText);
     Assert.Equal("CVI123", r.AuthCode);
-    Assert.Equal("131226A901", r.AdditionalData);
   }
 
   [Fact]
