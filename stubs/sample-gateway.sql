@@ -54,6 +54,11 @@ INSERT INTO PAY005 (PortalID, C_CARDTYPE, C_EXTSOURCE, C_PAYMENTCODE) VALUES
 INSERT INTO RESPONSECODE (C_THIRDPARTY, PortalID, C_LANG, C_CODE, C_DESCRIPTION) VALUES
   ('CSI', 1, 'EN', '0', 'Approved'), ('CSI', 1, 'EN', 'Y', 'Approved'), ('CSI', 1, 'EN', 'N', 'Declined'),
   ('CSI', 1, 'EN', 'E', 'Invalid card data'),
+  ('CSI', 1, 'EN', 'N0000001', 'Invalid card number'), ('CSI', 1, 'EN', 'N0000002', 'Card expired'),
+  ('CSI', 1, 'EN', 'N0000003', 'Invalid routing number'), ('CSI', 1, 'EN', 'N0000004', 'Invalid amount'),
+  ('CSI', 1, 'EN', 'N0000005', 'Unknown token'), ('CSI', 1, 'EN', 'N0000006', 'Unknown transaction'),
+  ('CSI', 1, 'EN', 'N0000007', 'Credit above the amount left'), ('CSI', 1, 'EN', 'N0000008', 'Missing client key'),
+  ('CS', 3, 'EN', '101', 'Missing fields'), ('CS', 3, 'EN', '102', 'Invalid fields'),
   ('PFP', 2, 'EN', '0', 'Approved'), ('PFP', 2, 'EN', '12', 'Declined'), ('PFP', 2, 'EN', '23', 'Invalid account number'),
   ('PFP', 2, 'EN', '24', 'Invalid expiration date'),
   ('CS', 3, 'EN', '100', 'Successful transaction'), ('CS', 3, 'EN', '202', 'Expired card'),
