@@ -29,7 +29,7 @@ INSERT INTO PAYMENTGATEWAYCONNECTION (PortalID, C_THIRDPARTY, C_URL1, C_URL2, C_
      'http://127.0.0.1:8088/processors/pus.ashx?op=payment&type=CO', 'http://127.0.0.1:8088/processors/pus.ashx?op=payment&type=RE',
      NULL, 'PUS-CLIENT-KEY', NULL, 'pus-user', 'pus-password', NULL),
   (5, 'TF', NULL, NULL, NULL, NULL, NULL, 'tf-merchant', 'tf-password', NULL, NULL, NULL),
-  (6, 'VIM', 'http://127.0.0.1:8088/processors/vim.ashx', NULL, NULL, NULL, NULL, 'vim-merchant', 'vim-user', 'vim-pin', NULL, NULL),
+  (6, 'VIM', 'http://127.0.0.1:8088/processors/vim.ashx', NULL, NULL, NULL, NULL, 'vim-user', 'vim-pin', 'vim-merchant', NULL, NULL),
   -- FIS: Id1 merchant code, Id2 password, Id3 settle code
   (7, 'FIS', 'http://127.0.0.1:8088/processors/fis.ashx?op=sale', 'http://127.0.0.1:8088/processors/fis.ashx?op=check',
      'http://127.0.0.1:8088/processors/fis.ashx?op=recurring', NULL, 'http://127.0.0.1:8088/processors/fis.ashx?op=status',
