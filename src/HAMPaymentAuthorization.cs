@@ -250,16 +250,11 @@ namespace Advanced.WebService.PaymentGateway
                             //  Parse through the results
                             //  of the attempt.
                             //***************************
-                            if (ll_return != string.Empty && ls_transid != string.Empty && ls_authcode != string.Empty)
+                            if (ll_return != string.Empty)
                             {
                                 pay.ResultCode = ll_return;
                                 pay.AdditionalData = ls_transid;
                                 pay.AuthCode = ls_authcode;
-                            }
-                            else
-                            {
-                                // Without a transaction ID the status alone decides; no status is a failure.
-                                pay.ResultCode = ll_return == string.Empty ? "-999" : ll_return;
                             }
 
                             //*******************************
