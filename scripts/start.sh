@@ -16,11 +16,10 @@ fi
 
 bash "$root/db/setup.sh" --if-needed
 
-# stop an earlier host
-for f in "$run/fastcgi.pid" "$run/nginx.pid"; do
-  if [ -f "$f" ]; then kill "$(cat "$f")" 2>/dev/null || true; rm -f "$f"; fi
-done
+# stop an earlier host (by command line: a pid file may outlive its process)
 pkill -f "fastcgi-mono-server4.*$run" 2>/dev/null || true
+pkill -f "nginx -c $run/nginx.conf" 2>/dev/null || true
+rm -f "$run/fastcgi.pid" "$run/nginx.pid"
 sleep 1
 
 export MONO_IOMAP=all
