@@ -1261,6 +1261,12 @@ namespace Advanced.WebService.PaymentGateway
 								DataProvider.PaymentParameterList prListTemp = item;
 								switch (prListTemp.Key)
 								{
+									case "C_CUSTOMER":
+										input.Customer = prListTemp.Value;
+										break;
+									case "C_ACCOUNT":
+										input.Account = prListTemp.Value;
+										break;
 									case "L_INSERTUTL045":
 										input.InsertUTL045 = bool.Parse(prListTemp.Value);
 										break;

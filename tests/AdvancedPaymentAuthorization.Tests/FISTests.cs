@@ -25,7 +25,8 @@ public class FISTests
     };
   }
 
-  /// <summary>Stores the parameters a hosted page leaves before its postback and answers a return carrying the given values.</summary>
+  /// <summary>Stores the parameters a hosted page leaves before its postback and answers a return carrying the given values,
+  /// built as the ProcessReturn web method builds it: the customer and account come only from the stored parameters.</summary>
   internal static ProcessPayment Return(int portal, string key, params string[] values)
   {
     double id = DataUtilities.GetCounter(portal, key, Source);
@@ -36,8 +37,8 @@ public class FISTests
     for (int i = 0; i < values.Length; i += 2) posted.Add(new PaymentParameterList { Key = values[i], Value = values[i + 1] });
     return new ProcessPayment
     {
-      PortalID = portal, Key = key, ExternalSource = Source, UniqueId = id, Customer = "100001", Account = "01",
-      Amount = 10.50, TransactionID = 1, AuthorizationValues = posted
+      PortalID = portal, Key = key, ExternalSource = Source, UniqueId = id, Amount = 10.50, TransactionID = 0,
+      AuthorizationValues = posted
     };
   }
 
@@ -141,6 +142,7 @@ public class FISTests
   {
     PaymentAuthorizationReturn r = FIS.ProcessReturn(Return(Portal, Key, "transactionid", "FIS-902", "returncode", "05",
       "returnmessage", "DECLINED"));
+    Assert.Null(Utl045("FIS-902"));
     Assert.False(r.WasApproved);
     Assert.Equal("05", r.ResultCode);
   }
