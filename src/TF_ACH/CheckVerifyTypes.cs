@@ -4,7 +4,7 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     using System.Diagnostics;
     using System.Xml.Serialization;
     
-    // Generated types the SOAP proxy names; nothing reads their members.
+    // Generated types the SOAP proxy names, with only the members it calls.
     
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.17929")]
@@ -36,20 +36,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHCreditCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHCreditCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CheckStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CheckStatus)(this.results[0]));
-            }
         }
     }
     
@@ -62,20 +50,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHDebitCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHDebitCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CheckStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CheckStatus)(this.results[0]));
-            }
         }
     }
     
@@ -88,20 +64,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHRecurringCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHRecurringCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public RecurringStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((RecurringStatus)(this.results[0]));
-            }
         }
     }
     
@@ -114,20 +78,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHVerifyCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHVerifyCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CheckStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CheckStatus)(this.results[0]));
-            }
         }
     }
     
@@ -140,20 +92,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHVerifyCreditCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHVerifyCreditCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CheckStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CheckStatus)(this.results[0]));
-            }
         }
     }
     
@@ -166,20 +106,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHVerifyDebitCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHVerifyDebitCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CheckStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CheckStatus)(this.results[0]));
-            }
         }
     }
     
@@ -192,20 +120,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHTransactionStatusCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHTransactionStatusCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CheckStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CheckStatus)(this.results[0]));
-            }
         }
     }
     
@@ -218,20 +134,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHVoidTransactionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHVoidTransactionCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CheckStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CheckStatus)(this.results[0]));
-            }
         }
     }
     
@@ -244,20 +148,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHVerifyDebitRecurringCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHVerifyDebitRecurringCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CheckStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CheckStatus)(this.results[0]));
-            }
         }
     }
     
@@ -270,20 +162,8 @@ namespace Advanced.WebService.PaymentGateway.TF_ACH {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ACHVerifyRecurringCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ACHVerifyRecurringCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public RecurringStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((RecurringStatus)(this.results[0]));
-            }
         }
     }
     

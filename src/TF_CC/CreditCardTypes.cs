@@ -4,7 +4,7 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     using System.Diagnostics;
     using System.Xml.Serialization;
     
-    // Generated types the SOAP proxy names; nothing reads their members.
+    // Generated types the SOAP proxy names, with only the members it calls.
     
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.17929")]
@@ -96,20 +96,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CloseBatchCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CloseBatchCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardSettleStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardSettleStatus)(this.results[0]));
-            }
         }
     }
     
@@ -122,20 +110,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class ReleaseBatchCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal ReleaseBatchCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public ReleaseBatchSettleStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((ReleaseBatchSettleStatus)(this.results[0]));
-            }
         }
     }
     
@@ -148,20 +124,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CreditCardAutoSettleCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CreditCardAutoSettleCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardSettleStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardSettleStatus)(this.results[0]));
-            }
         }
     }
     
@@ -174,20 +138,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class VerifyAccountCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal VerifyAccountCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public AccountVerificationResponse Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((AccountVerificationResponse)(this.results[0]));
-            }
         }
     }
     
@@ -200,20 +152,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CreditCardSaleCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CreditCardSaleCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatus)(this.results[0]));
-            }
         }
     }
     
@@ -226,20 +166,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class DebitCardSaleCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal DebitCardSaleCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatus)(this.results[0]));
-            }
         }
     }
     
@@ -252,20 +180,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CreditCardSaleUserCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CreditCardSaleUserCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatus)(this.results[0]));
-            }
         }
     }
     
@@ -278,20 +194,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CreditCardVoiceAuthorizationCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CreditCardVoiceAuthorizationCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatus)(this.results[0]));
-            }
         }
     }
     
@@ -304,20 +208,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CreditCardVoiceAuthorizationUserCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CreditCardVoiceAuthorizationUserCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatus)(this.results[0]));
-            }
         }
     }
     
@@ -330,20 +222,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class BlindCreditCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal BlindCreditCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardCreditStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardCreditStatus)(this.results[0]));
-            }
         }
     }
     
@@ -356,20 +236,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CreditCardCreditCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CreditCardCreditCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardCreditStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardCreditStatus)(this.results[0]));
-            }
         }
     }
     
@@ -382,20 +250,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class DebitCardCreditCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal DebitCardCreditCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardCreditStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardCreditStatus)(this.results[0]));
-            }
         }
     }
     
@@ -408,20 +264,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class VoidCreditCardSaleCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal VoidCreditCardSaleCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatus)(this.results[0]));
-            }
         }
     }
     
@@ -434,20 +278,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class VoidDebitCardSaleCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal VoidDebitCardSaleCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatus)(this.results[0]));
-            }
         }
     }
     
@@ -460,20 +292,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetBankCardDebitStatusCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal GetBankCardDebitStatusCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatus)(this.results[0]));
-            }
         }
     }
     
@@ -486,20 +306,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetBankCardCreditStatusCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal GetBankCardCreditStatusCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardCreditStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardCreditStatus)(this.results[0]));
-            }
         }
     }
     
@@ -512,20 +320,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CreditCardSaleAllCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CreditCardSaleAllCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatus Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatus)(this.results[0]));
-            }
         }
     }
     
@@ -538,20 +334,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CreditCardSaleAllRSPCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CreditCardSaleAllRSPCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public BankCardDebitStatusRsp Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((BankCardDebitStatusRsp)(this.results[0]));
-            }
         }
     }
     
@@ -564,20 +348,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetTransactionDetailsCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal GetTransactionDetailsCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public TransDetailResponse Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((TransDetailResponse)(this.results[0]));
-            }
         }
     }
     
@@ -590,20 +362,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CCSaleCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CCSaleCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CCSaleDebitResponse Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CCSaleDebitResponse)(this.results[0]));
-            }
         }
     }
     
@@ -616,20 +376,8 @@ namespace Advanced.WebService.PaymentGateway.TF_CC {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class CCSaleRSPCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        
-        private object[] results;
-        
         internal CCSaleRSPCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
-        }
-        
-        /// <remarks/>
-        public CCSaleDebitResponseRSP Result {
-            get {
-                this.RaiseExceptionIfNecessary();
-                return ((CCSaleDebitResponseRSP)(this.results[0]));
-            }
         }
     }
     

@@ -166,14 +166,13 @@ namespace CyberSource.Clients
         {
             card = card ?? new Card();
             if (string.IsNullOrEmpty(card.accountNumber)) missing.Add("card_accountNumber");
-            else if (!Luhn(card.accountNumber)) invalid.Add("card_accountNumber");
+            else if (!Stubs.Processors.Checks.Luhn(card.accountNumber)) invalid.Add("card_accountNumber");
 
             int month, year;
             if (string.IsNullOrEmpty(card.expirationMonth)) missing.Add("card_expirationMonth");
             else if (!int.TryParse(card.expirationMonth, out month) || month < 1 || month > 12) invalid.Add("card_expirationMonth");
             else if (string.IsNullOrEmpty(card.expirationYear)) missing.Add("card_expirationYear");
-            else if (!int.TryParse(card.expirationYear, out year) || year < 1 || year > 9999
-                || new DateTime(year, month, 1).AddMonths(1) <= DateTime.Today)
+            else if (!int.TryParse(card.expirationYear, out year) || !Stubs.Processors.Checks.NotPast(month, year))
                 invalid.Add("card_expirationYear");
         }
 
@@ -182,26 +181,7 @@ namespace CyberSource.Clients
             check = check ?? new Check();
             if (string.IsNullOrEmpty(check.accountNumber)) missing.Add("check_accountNumber");
             if (string.IsNullOrEmpty(check.bankTransitNumber)) missing.Add("check_bankTransitNumber");
-            else if (check.bankTransitNumber.Length != 9 || !AllDigits(check.bankTransitNumber)) invalid.Add("check_bankTransitNumber");
-        }
-
-        static bool AllDigits(string s)
-        {
-            foreach (char c in s) if (c < '0' || c > '9') return false;
-            return true;
-        }
-
-        static bool Luhn(string number)
-        {
-            if (number.Length < 12 || number.Length > 19 || !AllDigits(number)) return false;
-            int sum = 0;
-            for (int i = 0; i < number.Length; i++)
-            {
-                int d = number[number.Length - 1 - i] - '0';
-                if (i % 2 == 1) { d *= 2; if (d > 9) d -= 9; }
-                sum += d;
-            }
-            return sum % 10 == 0;
+            else if (!Stubs.Processors.Checks.RoutingNumber(check.bankTransitNumber)) invalid.Add("check_bankTransitNumber");
         }
     }
 }

@@ -80,8 +80,8 @@ namespace PayPal.Payments.Transactions
       CheckPayment check = tender == null ? null : tender.Payment as CheckPayment;
       if (card != null)
       {
-        if (!Luhn(card.Acct)) return Record(NewEntry(t, tender, amount, 23, "Invalid account number"));
-        if (!ExpiryNotPast(card.ExpDate)) return Record(NewEntry(t, tender, amount, 24, "Invalid expiration date"));
+        if (!Stubs.Processors.Checks.Luhn(card.Acct)) return Record(NewEntry(t, tender, amount, 23, "Invalid account number"));
+        if (!Stubs.Processors.Checks.ExpiryNotPast(card.ExpDate)) return Record(NewEntry(t, tender, amount, 24, "Invalid expiration date"));
       }
       else if (check == null || !AllDigits(check.Micr))
         return Record(NewEntry(t, tender, amount, 23, "Invalid account number"));
@@ -138,28 +138,6 @@ namespace PayPal.Payments.Transactions
       if (string.IsNullOrEmpty(s)) return false;
       foreach (char c in s) if (c < '0' || c > '9') return false;
       return true;
-    }
-
-    private static bool Luhn(string number)
-    {
-      if (!AllDigits(number) || number.Length < 12) return false;
-      int sum = 0;
-      for (int i = 0; i < number.Length; i++)
-      {
-        int d = number[number.Length - 1 - i] - '0';
-        if (i % 2 == 1) { d *= 2; if (d > 9) d -= 9; }
-        sum += d;
-      }
-      return sum % 10 == 0;
-    }
-
-    /// <summary>MMYY, not before the current month.</summary>
-    private static bool ExpiryNotPast(string mmyy)
-    {
-      if (!AllDigits(mmyy) || mmyy.Length != 4) return false;
-      int month = int.Parse(mmyy.Substring(0, 2)), year = 2000 + int.Parse(mmyy.Substring(2));
-      DateTime now = DateTime.Now;
-      return month >= 1 && month <= 12 && (year > now.Year || (year == now.Year && month >= now.Month));
     }
   }
 }
