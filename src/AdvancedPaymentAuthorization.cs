@@ -1272,7 +1272,7 @@ public class AdvancedPaymentAuthorization : System.Web.Services.WebService
     }
 
     [WebMethod]
-    public PaymentAuthorizationReturn ModeK(int portalID)
+    public PaymentAuthorizationReturn ModeK(int portalID, string Key)
     {
         string lcStatus = "(" + portalID.ToString() + ")";
 
@@ -1288,7 +1288,12 @@ public class AdvancedPaymentAuthorization : System.Web.Services.WebService
             string err = string.Empty;
             List<string> encList = new List<string>();
 
-            if (!DataUtilities.GetPasswordAndKey(portalID, encList))
+            if (!DataUtilities.IsValidKey(portalID, Key))
+            {
+                ModeKReturn.ResultCode = "-1";
+                ModeKReturn.ResultValue = "Invalid Key";
+            }
+            else if (!DataUtilities.GetPasswordAndKey(portalID, encList))
             {
                 err = "ModeK() Error - Status: " + "Failed to get Password, Key1 and Key2 from database.";
                 DataUtilities.WriteLog(err, System.Diagnostics.TraceEventType.Error, "Error");
@@ -2658,6 +2663,7 @@ public class AdvancedPaymentAuthorization : System.Web.Services.WebService
             Result = DataUtilities.AddParameter(PortalID, Key, ExternalSource, retValue, item.Key, item.Value);
             if (!Result)
             {
+                retValue = -1;
                 break;
             }
         }

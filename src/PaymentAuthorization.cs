@@ -75,9 +75,9 @@ namespace Advanced.WebService.PaymentGateway
       bool retValue = false;
       Dictionary<string, string> dict = null;
 
-      string lang = System.Globalization.CultureInfo.CurrentUICulture.Name;
+      string lang = System.Globalization.CultureInfo.CurrentUICulture.Name.ToUpper();
       if (lang.Contains("-"))
-        lang = lang.Substring(0, 2).ToUpper();
+        lang = lang.Substring(0, 2);
 
 
       try
@@ -121,9 +121,9 @@ namespace Advanced.WebService.PaymentGateway
 
       string retValue = "";
 
-      string lang = System.Globalization.CultureInfo.CurrentUICulture.Name;
+      string lang = System.Globalization.CultureInfo.CurrentUICulture.Name.ToUpper();
       if (lang.Contains("-"))
-        lang = lang.Substring(0, 2).ToUpper();
+        lang = lang.Substring(0, 2);
 
       retValue = PaymentGatewayDA.GetResponseDesc(thirdParty, portalID, lang, responseCode);
 
@@ -545,10 +545,10 @@ namespace Advanced.WebService.PaymentGateway
       string tempOut4 = tempOut2.Replace("<<CREDITCARD>>", DataUtilities.Abbreviate(creditCardPayment.CreditCardNumber));
       string tempOut5 = tempOut4.Replace("<<EXPIRY>>", creditCardPayment.ExpiryDate);
       string tempOut6 = tempOut5.Replace("<<NOW>>", System.DateTime.Now.ToLongDateString());
-      string tempOut7 = tempOut6.Replace("<<PAYAMT>>", creditCardPayment.Amount.ToString("y"));
-      string tempOut8 = tempOut7.Replace("<<FEEAMT>>", creditCardPayment.FeeAmount.ToString("y"));
+      string tempOut7 = tempOut6.Replace("<<PAYAMT>>", creditCardPayment.Amount.ToString("C"));
+      string tempOut8 = tempOut7.Replace("<<FEEAMT>>", creditCardPayment.FeeAmount.ToString("C"));
       string tempOut9 = tempOut8.Replace("<<TOTAL>>",
-        (creditCardPayment.FeeAmount + creditCardPayment.Amount).ToString("y"));
+        (creditCardPayment.FeeAmount + creditCardPayment.Amount).ToString("C"));
 
       emailParameter.Body = tempOut9;
       emailParameter.Subject = "Payment Confirmation";
@@ -571,15 +571,15 @@ namespace Advanced.WebService.PaymentGateway
       string template = Resources.ECheckPaymentConfirmationTemplate;
 
       string tempOut = template.Replace("<<CUSTOMER>>", eCheckPayment.Name);
-      string tempOut1 = tempOut.Replace("<<ACCOUNTNUMBER>>", eCheckPayment.CheckAccountNumber);
-      string tempOut2 = tempOut1.Replace("<<ROUTINGNUMBER>>", eCheckPayment.RoutingNumber);
+      string tempOut1 = tempOut.Replace("<<ACCOUNTNUMBER>>", DataUtilities.Abbreviate(eCheckPayment.CheckAccountNumber));
+      string tempOut2 = tempOut1.Replace("<<ROUTINGNUMBER>>", DataUtilities.Abbreviate(eCheckPayment.RoutingNumber));
       string tempOut3 = tempOut2.Replace("<<NAME>>", eCheckPayment.Name);
       string tempOut4 = tempOut3.Replace("<<EFFECTIVEDATE>>", "EffectiveDate");
       string tempOut5 = tempOut4.Replace("<<NOW>>", System.DateTime.Now.ToLongDateString());
-      string tempOut6 = tempOut5.Replace("<<PAYAMT>>", eCheckPayment.Amount.ToString("y"));
-      string tempOut7 = tempOut6.Replace("<<FEEAMT>>", eCheckPayment.FeeAmount.ToString("y"));
+      string tempOut6 = tempOut5.Replace("<<PAYAMT>>", eCheckPayment.Amount.ToString("C"));
+      string tempOut7 = tempOut6.Replace("<<FEEAMT>>", eCheckPayment.FeeAmount.ToString("C"));
       string tempOut8 = tempOut7.Replace("<<TOTAL>>",
-        (eCheckPayment.FeeAmount + eCheckPayment.Amount).ToString("y"));
+        (eCheckPayment.FeeAmount + eCheckPayment.Amount).ToString("C"));
 
       emailParameter.Body = tempOut8;
       emailParameter.Subject = "Check Payment Confirmation";

@@ -45,7 +45,7 @@ public class WebServiceTests
     PaymentAuthorizationReturn conn = Web.WhatConnStr(5, TF);
     Assert.Equal("0", conn.ResultCode);
     Assert.Contains("Database=apg", conn.ResultValue);
-    Assert.Equal("0", Web.ModeK(1).ResultCode);
+    Assert.Equal("0", Web.ModeK(1, "CSI-TEST-KEY").ResultCode);
     Assert.Equal("TF", Web.GetGatewayConnectionInfo(5, TF).ThirdParty);
     Assert.True(Web.PAManagerDbAccessible(5, TF));
     Assert.True(Web.PaymentQueueDbAccessible(5, TF));
@@ -293,6 +293,7 @@ public class WebServiceTests
     Assert.Equal("-3", Web.ProcessFee(5, "WRONG", "100004", "01", "", "0", "VIS", "1", 100).ResultCode);
     Assert.Equal("-3", Web.GetPaymentCode(5, "WRONG", "VIS").ResultCode);
     Assert.Equal("Invalid Key", Web.WhatConnStr(5, "WRONG").ResultValue);
+    Assert.Equal("Invalid Key", Web.ModeK(1, "WRONG").ResultValue);
     Assert.Equal("Invalid Key", Web.InsertUTL045_External(5, "WRONG", "100004", "01", "PAY", 1, "X", "", "TF", 1, DateTime.Now));
     Assert.Equal(-1, Web.CreateLogEntry(5, "WRONG", "100004", "01", "S", "TRC", "", "tests", 1, -1, "", "01"));
     Assert.False(Web.InsertPaymentData(5, "WRONG", "01", 1, new List<CustomerAccountPayment>()));
