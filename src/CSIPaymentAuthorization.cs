@@ -210,14 +210,14 @@ namespace Advanced.WebService.PaymentGateway
                         cardholderName = string.Empty;
                         cardholderName = null;
 
-                        XmlString.Append(@"<ADDRESS>" + CreditCardPayment.Address + "</ADDRESS>");
+                        XmlString.Append(@"<ADDRESS>" + Utilities.EncodeSpecialCharacters(CreditCardPayment.Address) + "</ADDRESS>");
                         XmlString.Append(@"<ADDRESSTWO> </ADDRESSTWO>");
-                        XmlString.Append(@"<CITY>" + CreditCardPayment.City + "</CITY>");
-                        XmlString.Append(@"<COUNTY>" + CreditCardPayment.County + "</COUNTY>");
-                        XmlString.Append(@"<STATE>" + CreditCardPayment.State + "</STATE>");
-                        XmlString.Append(@"<ZIP>" + CreditCardPayment.ZIPCode + "</ZIP>");
-                        XmlString.Append(@"<EMAIL>" + CreditCardPayment.eMail + "</EMAIL>");
-                        XmlString.Append(@"<PHONE>" + CreditCardPayment.PhoneNumber + "</PHONE>");
+                        XmlString.Append(@"<CITY>" + Utilities.EncodeSpecialCharacters(CreditCardPayment.City) + "</CITY>");
+                        XmlString.Append(@"<COUNTY>" + Utilities.EncodeSpecialCharacters(CreditCardPayment.County) + "</COUNTY>");
+                        XmlString.Append(@"<STATE>" + Utilities.EncodeSpecialCharacters(CreditCardPayment.State) + "</STATE>");
+                        XmlString.Append(@"<ZIP>" + Utilities.EncodeSpecialCharacters(CreditCardPayment.ZIPCode) + "</ZIP>");
+                        XmlString.Append(@"<EMAIL>" + Utilities.EncodeSpecialCharacters(CreditCardPayment.eMail) + "</EMAIL>");
+                        XmlString.Append(@"<PHONE>" + Utilities.EncodeSpecialCharacters(CreditCardPayment.PhoneNumber) + "</PHONE>");
 
                         string cvv2Number = DecryptString(CreditCardPayment.CVV2, CreditCardPayment.PortalID,
                             CreditCardPayment.Key, CreditCardPayment.ExternalSource);
@@ -237,7 +237,7 @@ namespace Advanced.WebService.PaymentGateway
                         expireDate = string.Empty;
                         expireDate = null;
 
-                        XmlString.Append(@"<NOTES>" + CreditCardPayment.Notes + "</NOTES>");
+                        XmlString.Append(@"<NOTES>" + Utilities.EncodeSpecialCharacters(CreditCardPayment.Notes) + "</NOTES>");
 
                         XmlString.Append(@"<CSIORGANIZATIONUNITID>" + OrgID.ToString().Trim() + "</CSIORGANIZATIONUNITID>");
                         XmlString.Append(@"<CSIPAYERID>1</CSIPAYERID>");
@@ -268,6 +268,10 @@ namespace Advanced.WebService.PaymentGateway
                             {
                                 isTimeout = true;
                                 DataProvider.DataUtilities.WriteLog("CSIPaymentAuthorization::ProcessCreditCard - Timeout 2: " + timesOutex.Message, TraceEventType.Error, "Error");
+                            }
+                            else
+                            {
+                                throw;
                             }
                         }
 
@@ -427,14 +431,14 @@ namespace Advanced.WebService.PaymentGateway
                         sbEFT.Append(@"<AMOUNT>" + eCheckPayment.Amount + "</AMOUNT>");
                         sbEFT.Append(@"<FEEAMOUNT>" + eCheckPayment.FeeAmount + "</FEEAMOUNT>");
                         sbEFT.Append(@"<NAME>" + Utilities.EncodeSpecialCharacters(eCheckPayment.Name) + "</NAME>");
-                        sbEFT.Append(@"<ADDRESS>" + eCheckPayment.Address + "</ADDRESS>");
+                        sbEFT.Append(@"<ADDRESS>" + Utilities.EncodeSpecialCharacters(eCheckPayment.Address) + "</ADDRESS>");
                         sbEFT.Append(@"<ADDRESSTWO> </ADDRESSTWO>");
-                        sbEFT.Append(@"<CITY>" + eCheckPayment.City + "</CITY>");
-                        sbEFT.Append(@"<COUNTY>" + eCheckPayment.County + "</COUNTY>");
-                        sbEFT.Append(@"<STATE>" + eCheckPayment.State + "</STATE>");
-                        sbEFT.Append(@"<ZIP>" + eCheckPayment.ZIPCode + "</ZIP>");
-                        sbEFT.Append(@"<EMAIL>" + eCheckPayment.eMail + "</EMAIL>");
-                        sbEFT.Append(@"<PHONE>" + eCheckPayment.PhoneNumber + "</PHONE>");
+                        sbEFT.Append(@"<CITY>" + Utilities.EncodeSpecialCharacters(eCheckPayment.City) + "</CITY>");
+                        sbEFT.Append(@"<COUNTY>" + Utilities.EncodeSpecialCharacters(eCheckPayment.County) + "</COUNTY>");
+                        sbEFT.Append(@"<STATE>" + Utilities.EncodeSpecialCharacters(eCheckPayment.State) + "</STATE>");
+                        sbEFT.Append(@"<ZIP>" + Utilities.EncodeSpecialCharacters(eCheckPayment.ZIPCode) + "</ZIP>");
+                        sbEFT.Append(@"<EMAIL>" + Utilities.EncodeSpecialCharacters(eCheckPayment.eMail) + "</EMAIL>");
+                        sbEFT.Append(@"<PHONE>" + Utilities.EncodeSpecialCharacters(eCheckPayment.PhoneNumber) + "</PHONE>");
                         sbEFT.Append(@"<ACCOUNTTYPE>" + eCheckPayment.AccountType + "</ACCOUNTTYPE>");
                         sbEFT.Append(@"<CHECKTYPE>" + eCheckPayment.CheckType + "</CHECKTYPE>");
                         sbEFT.Append(@"<ROUTINGNUMBER>" + eCheckPayment.RoutingNumber + "</ROUTINGNUMBER>");
@@ -442,7 +446,7 @@ namespace Advanced.WebService.PaymentGateway
                         sbEFT.Append(@"<EFFECTIVEDATE>" + System.DateTime.Now.Date.Month.ToString().PadLeft(2, '0') +
                             "/" + System.DateTime.Now.Date.Day.ToString().PadLeft(2, '0') +
                             "/" + System.DateTime.Now.Year.ToString() + @"</EFFECTIVEDATE>");
-                        sbEFT.Append(@"<NOTES>" + eCheckPayment.Notes + "</NOTES>");
+                        sbEFT.Append(@"<NOTES>" + Utilities.EncodeSpecialCharacters(eCheckPayment.Notes) + "</NOTES>");
 
                         sbEFT.Append(@"<CSIORGANIZATIONUNITID>" + OrgID.ToString().Trim() + "</CSIORGANIZATIONUNITID>");
                         sbEFT.Append(@"<CSIPAYERID>1</CSIPAYERID>");
@@ -657,7 +661,7 @@ namespace Advanced.WebService.PaymentGateway
                 .Append(@"<CREDIT>")
                 .Append(@"<CLIENTKEY>" + connInfo.Id1 + "</CLIENTKEY>")
                 .Append(@"<PRC>" + transactionVoid.TransactionID + "</PRC>")
-                .Append(@"<AMOUNT>" + transactionVoid.Amount.ToString("c") + "</AMOUNT>")
+                .Append(@"<AMOUNT>" + transactionVoid.Amount.ToString("F2") + "</AMOUNT>")
                 .Append(@"<CSIORGANIZATIONUNITID>" + OrgID + "</CSIORGANIZATIONUNITID>")
                 .Append(@"</CREDIT>");
             XmlDocument xmlString = new XmlDocument();
@@ -759,7 +763,6 @@ namespace Advanced.WebService.PaymentGateway
                         drPAY006.ExternalReference = drPay["C_EXTREFERENCE"].ToString();
 
                         drPAY006.BrowserInfo = drPay["C_BROWSERINFO"].ToString();
-                        drPAY006.ExternalReference = "";
                         
                         // old format was [codes] ref
                         if (drPAY006.ExternalReference.Trim() == "" && drPAY006.BrowserInfo.Trim().Length > 4)
@@ -794,7 +797,10 @@ namespace Advanced.WebService.PaymentGateway
                                             drPAY006.ThirdParty,
                                             drPAY006.PAY006PK,
                                             drPAY006.PaymentDate);
-                                iCount = iCount + 1;
+                                if (sUTL045.Trim() == "")
+                                    iCount = iCount + 1;
+                                else
+                                    DataUtilities.WriteLog(string.Format("{0} - {1}", Strings.INSERT_UTL045_FAIL, sUTL045.Trim()), TraceEventType.Error, "Error");
                                 string errMsg = string.Format(Strings.UTL045_MISSING_RECORD_ID, drPAY006.PAY006PK.ToString());
                                 DataUtilities.WriteLog(errMsg, TraceEventType.Error, "Error");
                             }                          
@@ -862,7 +868,7 @@ namespace Advanced.WebService.PaymentGateway
 
                         XmlString.Append(@"<TOKEN>" + CreditCardPayment.RecurringID + "</TOKEN>");
 
-                        XmlString.Append(@"<NOTES>" + CreditCardPayment.Notes + "</NOTES>");
+                        XmlString.Append(@"<NOTES>" + Utilities.EncodeSpecialCharacters(CreditCardPayment.Notes) + "</NOTES>");
 
                         XmlString.Append(@"<CSIORGANIZATIONUNITID>" + OrgID.ToString().Trim() + "</CSIORGANIZATIONUNITID>");
                         XmlString.Append(@"<CSIPAYERID>1</CSIPAYERID>");
@@ -1039,20 +1045,20 @@ namespace Advanced.WebService.PaymentGateway
                     cardholderName = string.Empty;
                     cardholderName = null;
                     
-                    XmlString.Append(string.Format("<ADDRESS>{0}</ADDRESS>", CreditCardPayment.Address));
-                    XmlString.Append(string.Format("<CITY>{0}</CITY>", CreditCardPayment.City));
-                    XmlString.Append(string.Format("<COUNTY>{0}</COUNTY>", CreditCardPayment.County));
-                    XmlString.Append(string.Format("<STATE>{0}</STATE>", CreditCardPayment.State));
-                    XmlString.Append(string.Format("<ZIP>{0}</ZIP>", CreditCardPayment.ZIPCode));
-                    XmlString.Append(string.Format("<COUNTRY>{0}</COUNTRY>", CreditCardPayment.Country));
-                    XmlString.Append(string.Format("<EMAIL>{0}</EMAIL>", CreditCardPayment.eMail));
+                    XmlString.Append(string.Format("<ADDRESS>{0}</ADDRESS>", Utilities.EncodeSpecialCharacters(CreditCardPayment.Address)));
+                    XmlString.Append(string.Format("<CITY>{0}</CITY>", Utilities.EncodeSpecialCharacters(CreditCardPayment.City)));
+                    XmlString.Append(string.Format("<COUNTY>{0}</COUNTY>", Utilities.EncodeSpecialCharacters(CreditCardPayment.County)));
+                    XmlString.Append(string.Format("<STATE>{0}</STATE>", Utilities.EncodeSpecialCharacters(CreditCardPayment.State)));
+                    XmlString.Append(string.Format("<ZIP>{0}</ZIP>", Utilities.EncodeSpecialCharacters(CreditCardPayment.ZIPCode)));
+                    XmlString.Append(string.Format("<COUNTRY>{0}</COUNTRY>", Utilities.EncodeSpecialCharacters(CreditCardPayment.Country)));
+                    XmlString.Append(string.Format("<EMAIL>{0}</EMAIL>", Utilities.EncodeSpecialCharacters(CreditCardPayment.eMail)));
                     if (string.IsNullOrEmpty(CreditCardPayment.PhoneNumber))
                     {
                         DataProvider.DataUtilities.WriteLog("CSIPaymentAuthorization::CreateCCRecurringToken empty phone number passed, setting to 555-555-5555", TraceEventType.Error, "Error");
                         CreditCardPayment.PhoneNumber = "555-555-5555";
                     }
 
-                    XmlString.Append(string.Format("<PHONE>{0}</PHONE>", CreditCardPayment.PhoneNumber.Replace("-", "").Replace("(", "").Replace(")", "").Replace(" ", "")));
+                    XmlString.Append(string.Format("<PHONE>{0}</PHONE>", Utilities.EncodeSpecialCharacters(CreditCardPayment.PhoneNumber.Replace("-", "").Replace("(", "").Replace(")", "").Replace(" ", ""))));
 
                     XmlString.Append(@"</RECURRINGTOKEN>");
 
@@ -1124,7 +1130,7 @@ namespace Advanced.WebService.PaymentGateway
                 dataSet = null;
             }
 
-            returnValue.UserFriendlyResultText = BuildUserFriendlyResultText(returnValue.WasApproved,
+            returnValue.UserFriendlyResultText = BuildUserFriendlyResultText(TokenOperation.Create, returnValue.WasApproved,
                 true);
 
             return returnValue;

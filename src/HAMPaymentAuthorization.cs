@@ -256,6 +256,10 @@ namespace Advanced.WebService.PaymentGateway
                                 pay.AdditionalData = ls_transid;
                                 pay.AuthCode = ls_authcode;
                             }
+                            else
+                            {
+                                pay.ResultCode = "-999";
+                            }
 
                             //*******************************
                             //  Retrieve the result

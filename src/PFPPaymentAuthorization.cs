@@ -396,7 +396,7 @@ namespace Advanced.WebService.PaymentGateway
                                         CreditCardPayment.CustomerNumber,
                                         CreditCardPayment.AccountNumber,
                                         CreditCardPayment.TransactionCode,
-                                        transAmount,
+                                        ( transAmount - CreditCardPayment.DonationAmount ),
                                         returnValue.AdditionalData,
                                         "",
                                         CreditCardPayment.ThirdParty,
@@ -671,7 +671,7 @@ namespace Advanced.WebService.PaymentGateway
                                         CreditCardPayment.CustomerNumber,
                                         CreditCardPayment.AccountNumber,
                                         CreditCardPayment.TransactionCode,
-                                        transAmount,
+                                        ( transAmount - CreditCardPayment.DonationAmount ),
                                         returnValue.AdditionalData,
                                         "",
                                         CreditCardPayment.ThirdParty,
@@ -1368,19 +1368,20 @@ namespace Advanced.WebService.PaymentGateway
                                                 TraceEventType.Error,
                                                 "Error");
                 }else {
-                    MailMessage mailMessage = new MailMessage();
-                    mailMessage.From = new MailAddress(emailAddressFrom);
-                    mailMessage.Subject = emailSubject;
-                    mailMessage.Body = msgBody;
+                    using ( MailMessage mailMessage = new MailMessage() )
+                    using ( SmtpClient smtpClient = new SmtpClient(smtpServer) ) {
+                        mailMessage.From = new MailAddress(emailAddressFrom);
+                        mailMessage.Subject = emailSubject;
+                        mailMessage.Body = msgBody;
 
-                    // support user sending to multiple users separated by a semicolon.
-                    string[] emails = emailAddressesTo.Split(';');
-                    foreach ( String emailTo in emails ) {
-                        mailMessage.To.Add(new MailAddress(emailTo));
+                        // support user sending to multiple users separated by a semicolon.
+                        string[] emails = emailAddressesTo.Split(';');
+                        foreach ( String emailTo in emails ) {
+                            mailMessage.To.Add(new MailAddress(emailTo));
+                        }
+
+                        smtpClient.Send(mailMessage);
                     }
-
-                    SmtpClient smtpClient = new SmtpClient(smtpServer);
-                    smtpClient.Send(mailMessage);
                 }
 
             }
@@ -1997,6 +1998,8 @@ namespace Advanced.WebService.PaymentGateway
                                 returnValue.ResultCode = result;
                                 returnValue.AdditionalData = pnref;
                                 returnValue.AuthCode = authcode;
+                            } else {
+                                returnValue.ResultCode = "-999";
                             }
                             
                             // Was there a failure?

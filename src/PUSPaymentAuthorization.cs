@@ -509,7 +509,12 @@ namespace Advanced.WebService.PaymentGateway
                         returnValue.ResultText = Strings.LOG_ENTRY_S_SUCCESS;
 
                         PaymentGatewayConnectionInfo pgConnInfo = DataUtilities.GetPaymentGatewayConnectionInfo(eCheckPayment.PortalID);
-                        // No IsFilled check precedes this path, unlike the card path.
+                        if (!pgConnInfo.IsFilled)
+                        {
+                            returnValue.ResultText += Strings.PAYMENT_GATEWAY_CONN_FAIL;
+                            returnValue.UserFriendlyResultText = this.BuildUserFriendlyResultText(returnValue.WasApproved, databaseUpdated);
+                            return returnValue;
+                        }
                         eCheckPayment.CISAccountType = ExternalAppDA.GetAccountType(eCheckPayment.CustomerNumber, eCheckPayment.AccountNumber);
                         DataUtilities.WriteLog("PUSPaymentAuthorization::ProcessCreditCard AccountType: " + eCheckPayment.CISAccountType, System.Diagnostics.TraceEventType.Information, "Information");
 
@@ -625,7 +630,7 @@ namespace Advanced.WebService.PaymentGateway
             }
             catch (Exception ex)
             {
-                // Unlike the other methods, the outer catch here leaves ResultCode unchanged.
+                returnValue.ResultCode = "-6";
                 returnValue.ResultText = String.Format(": {0}: {1}", Strings.PROCESS_ECHECK_ERR, ex.ToString());
                 DataUtilities.WriteLog("PUSPaymentAuthorization::ProcessECheck - Error: " + ex.Message, System.Diagnostics.TraceEventType.Error, "Error");
             }
@@ -677,13 +682,13 @@ namespace Advanced.WebService.PaymentGateway
 
             // Lookup response code descriptions
             Dictionary<string, string> errorCodesAndDescriptions = null;
-            string cultureName = System.Globalization.CultureInfo.CurrentUICulture.Name;
+            string cultureName = System.Globalization.CultureInfo.CurrentUICulture.Name.ToUpper();
 
             if (cultureName.Contains("-"))
             {
-                // Only culture names with a region are cut to an upper-case language code. For
-                // example, "en-US" becomes "EN", while a neutral "en" stays lower case.
-                cultureName = cultureName.Substring(0, 2).ToUpper();
+                // Culture names with a region are cut to the language code. For example, "en-US"
+                // becomes "EN", as a neutral "en" does.
+                cultureName = cultureName.Substring(0, 2);
             }
 
             try
@@ -1037,6 +1042,7 @@ namespace Advanced.WebService.PaymentGateway
             catch (Exception ex)
             {
                 returnValue.ResultCode = "-6";
+                returnValue.WasApproved = false;
                 returnValue.ResultText = String.Format(": {0}: {1}", Strings.PROCESS_CREDIT_CARD_ERR, ex.ToString());
                 DataUtilities.WriteLog("PUSPaymentAuthorization::ProcessCreditCard - Error: " + ex.Message, System.Diagnostics.TraceEventType.Error, "Error");
             }

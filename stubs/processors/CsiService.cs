@@ -11,7 +11,7 @@ namespace Stubs.Processors
 {
   /// <summary>
   /// Response codes: Y0000000 approved; N0000001 card number fails the Luhn check; N0000002 card expired;
-  /// N0000003 routing number not 9 digits; N0000004 amount not positive; N0000005 token not issued here;
+  /// N0000003 routing number not 9 digits; N0000004 amount not a positive plain number (no currency sign or grouping); N0000005 token not issued here;
   /// N0000006 PRC not issued here; N0000007 credit above what is left of the payment; N0000008 no client key.
   /// </summary>
   [WebService(Namespace = "http://tempuri.org/")]
@@ -125,15 +125,12 @@ namespace Stubs.Processors
       return node == null ? "" : node.InnerText.Trim();
     }
 
-    /// <summary>Plain ("25.5") or currency-formatted ("$25.50", "¤25.50") amounts; 0 when unreadable.</summary>
+    /// <summary>A plain amount ("25.5"); 0 when it is anything else.</summary>
     static decimal Amount(XmlNode request, string name)
     {
-      string kept = "";
-      foreach (char c in Field(request, name))
-        if (char.IsDigit(c) || c == '.' || c == ',' || c == '-') kept += c;
-      kept = kept.Contains(".") ? kept.Replace(",", "") : kept.Replace(",", ".");
       decimal amount;
-      return decimal.TryParse(kept, NumberStyles.Number, CultureInfo.InvariantCulture, out amount) ? amount : 0m;
+      return decimal.TryParse(Field(request, name), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint,
+        CultureInfo.InvariantCulture, out amount) ? amount : 0m;
     }
 
     /// <summary>One element whose children are flat text elements (name, value, name, value...).</summary>

@@ -41,6 +41,16 @@ public class CSITests
   }
 
   [Fact]
+  public void AddressAndNotesWithXmlCharactersAreSent()
+  {
+    CreditCardPaymentParameter card = Card("4111111111111111", 14.20, false);
+    card.Address = "1 Main St & <Annex>";
+    card.Notes = "R&D";
+    PaymentAuthorizationReturn r = Csi.ProcessCreditCard(card);
+    Assert.True(r.WasApproved, r.ResultText);
+  }
+
+  [Fact]
   public void DeclinedCardIsLoggedNotPosted()
   {
     PaymentAuthorizationReturn r = Csi.ProcessCreditCard(Card("4111111111111112", 25.50, true));

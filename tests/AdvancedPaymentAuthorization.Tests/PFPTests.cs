@@ -166,5 +166,35 @@ public class PFPTests
     Assert.False(r.WasApproved);
     Assert.Equal("12", r.ResultCode);
     Assert.Null(Utl045("I_UTL045PK", pnref));
+    pnref = "R" + Guid.NewGuid().ToString("N").Substring(0, 11);
+    Assert.False(Return("pnref", pnref).WasApproved);
+    Assert.Null(Utl045("I_UTL045PK", pnref));
+  }
+
+  [Fact]
+  public void FeesChargedByTheUtilityLeaveTheDonationOutOfThePayment()
+  {
+    TestHost.SetAppSetting("FeesChargedByUtility", "true");
+    try
+    {
+      foreach (string dual in new[] { "false", "true" })
+      {
+        TestHost.SetAppSetting("IsPFPDualAuthorization", dual);
+        CreditCardPaymentParameter card = Card("4111111111111111");
+        card.InsertUTL045 = true;
+        card.FeeAmount = 2.00;
+        card.DonationAmount = 5.00;
+        card.DebitTransCode = "DDB";
+        card.CreditTransCode = "DCR";
+        PaymentAuthorizationReturn r = Pfp.ProcessCreditCard(card);
+        Assert.True(r.WasApproved, r.ResultText);
+        Assert.Equal(-22.00m, TestDb.Scalar("SELECT Y_AMOUNT FROM cis.UTL045 WHERE C_EXTREFERENCE = @p0 AND C_TRANSCODE = 'CC'", r.AdditionalData));
+      }
+    }
+    finally
+    {
+      TestHost.SetAppSetting("IsPFPDualAuthorization", "false");
+      TestHost.SetAppSetting("FeesChargedByUtility", "false");
+    }
   }
 }

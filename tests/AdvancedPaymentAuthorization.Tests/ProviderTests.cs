@@ -88,6 +88,7 @@ public class ProviderTests
     PaymentAuthorizationReturn r = HamReturn("csts", "Declined");
     Assert.False(r.WasApproved);
     Assert.Equal("Declined", r.ResultCode);
+    Assert.False(HamReturn("txnid", "H-NOSTATUS").WasApproved);
   }
 
   [Fact]
