@@ -61,6 +61,25 @@ public class FISTests
   }
 
   [Fact]
+  public void AnsweredValueKeepsItsEncodedCharacters()
+  {
+    // the stand-in echoes UserPart1 (the account) URL-encoded: "&", "=" and "+" must come back as sent
+    CreditCardPaymentParameter card = Card(Portal, Key, "FIS", "4111111111111111");
+    card.CreditCardNumber = "4111111111111111";
+    card.ExpiryDate = "12/30";
+    card.AccountNumber = "01 & A=B+C";
+    Advanced.WebService.PaymentGateway.FIS.Domain.CCPayment payment = Advanced.WebService.PaymentGateway.FIS.Domain.CCPayment.Build(card);
+    payment.L2GMerchantCode = "merchant";
+    payment.Password = "password";
+    Advanced.WebService.PaymentGateway.Http.FIS.Submitter submitter = new Advanced.WebService.PaymentGateway.Http.FIS.Submitter
+    {
+      Url = TestDb.Scalar("SELECT c_url1 FROM paymentgatewayconnection WHERE portalid = 7").ToString(),
+      paymentData = payment.AsNameValueCollection()
+    };
+    Assert.Equal("01 & A=B+C", Advanced.WebService.PaymentGateway.FIS.Domain.Response.Build(submitter.Submit()).UserPart1);
+  }
+
+  [Fact]
   public void CardFailingLuhnDeclined()
   {
     PaymentAuthorizationReturn r = FIS.ProcessCreditCard(Card(Portal, Key, "FIS", "4111111111111112"));

@@ -18,6 +18,7 @@ namespace Advanced.WebService.PaymentGateway.Http.FIS
         {
             oError = null;
             NameValueCollection values = null;
+            HttpWebResponse response = null;
             try
             {
                 Boolean booleanObjectsLogged = DataProvider.Configuration.Manager.AreSerializedObjectsLogged();
@@ -38,14 +39,15 @@ namespace Advanced.WebService.PaymentGateway.Http.FIS
 
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.ContentLength = bytes.Length;
-                Stream outputStream = request.GetRequestStream();
-                outputStream.Write(bytes, 0, bytes.Length);
-                outputStream.Close();
+                using (Stream outputStream = request.GetRequestStream())
+                {
+                    outputStream.Write(bytes, 0, bytes.Length);
+                }
 
                 //************************************************************************
                 //  Read the response.
                 //************************************************************************
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                response = (HttpWebResponse)request.GetResponse();
                 if (response.StatusCode != HttpStatusCode.OK)
                 {
                     oError = new ApplicationException(string.Format("Invalid status code received from a web server {0}",
@@ -70,16 +72,18 @@ namespace Advanced.WebService.PaymentGateway.Http.FIS
                     //  that holds the key value pairs.
                     //************************************************************************
 
-                    values = Utilities.ParseQueryString(dprToString);
+                    values = Utilities.ParseQueryString(ls_value);
 
                 }
-
-                // Close the response object
-                response.Close();
             }
             catch (Exception e)
             {
                 oError = e;
+            }
+            finally
+            {
+                // Close the response object
+                if (response != null) response.Close();
             }
 
             return values;

@@ -22,6 +22,7 @@ namespace Advanced.WebService.PaymentGateway.Http.Paymentus
       {
          oError = null;
          object oRes = null;
+         HttpWebResponse resp = null;
          
          try
          {
@@ -50,12 +51,12 @@ namespace Advanced.WebService.PaymentGateway.Http.Paymentus
             req.ContentType = "application/x-www-form-urlencoded";
             req.ContentLength = bytes.Length;
 
-            Stream os = req.GetRequestStream();
-                        
-            os.Write(bytes, 0, bytes.Length);
-            os.Close();
+            using (Stream os = req.GetRequestStream())
+            {
+              os.Write(bytes, 0, bytes.Length);
+            }
 
-            HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+            resp = (HttpWebResponse)req.GetResponse();
 
             if (resp.StatusCode != HttpStatusCode.OK)
             {
@@ -78,12 +79,15 @@ namespace Advanced.WebService.PaymentGateway.Http.Paymentus
               StringReader strreader = new StringReader(str2);
               oRes = paymentSerializer.Deserialize(strreader, PaymentResponseType);
             }
-            resp.Close();
          }
          catch (Exception e)
          {
             oError = e;
             oRes = null;
+         }
+         finally
+         {
+            if (resp != null) resp.Close();
          }
 
          return oRes;

@@ -23,6 +23,7 @@ namespace Advanced.WebService.PaymentGateway.Http.VirtualMerchant
 		{
             oError = null;
             PaymentResponse pResp = null;
+            HttpWebResponse wrsp = null;
             try
             {
                 bool logSerializedObjects = Manager.AreSerializedObjectsLogged();
@@ -50,12 +51,12 @@ namespace Advanced.WebService.PaymentGateway.Http.VirtualMerchant
                 // ContentLength is the UTF-8 byte count, not the character count, so it must come
                 // from the encoded bytes; it has to be set before GetRequestStream is called.
                 wr.ContentLength = bytes.Length; 
-                Stream ReqStrm = wr.GetRequestStream();
-                ReqStrm.Write( bytes, 0, bytes.Length); 
-                ReqStrm.Close();
+                using (Stream ReqStrm = wr.GetRequestStream())
+                {
+                    ReqStrm.Write( bytes, 0, bytes.Length); 
+                }
 
                 // Submit our request and get the response
-                HttpWebResponse wrsp = null;
                 wrsp = (HttpWebResponse)wr.GetResponse();
                 // A non-OK status is recorded in oError rather than thrown, and the method then
                 // returns null.
@@ -77,7 +78,6 @@ namespace Advanced.WebService.PaymentGateway.Http.VirtualMerchant
                     StringReader srStringReader = new StringReader(strResult);
                     pResp = Deserialize(srStringReader);
                 }
-                wrsp.Close(); 
             }
             catch(Exception e)
             {
@@ -85,6 +85,10 @@ namespace Advanced.WebService.PaymentGateway.Http.VirtualMerchant
                 // here: callers must check oError whenever the result is null.
                 oError = e;
                 pResp = null;
+            }
+            finally
+            {
+                if (wrsp != null) wrsp.Close();
             }
             return pResp;
 		}
