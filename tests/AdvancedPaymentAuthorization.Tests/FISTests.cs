@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using Advanced.WebService.PaymentGateway;
 using Advanced.WebService.PaymentGateway.DataProvider;
 using Advanced.WebService.PaymentGateway.DataProvider.Configuration;
+using Advanced.WebService.PaymentGateway.FIS.Domain;
+using Advanced.WebService.PaymentGateway.Http.FIS;
 using Xunit;
 
 public class FISTests
@@ -68,15 +70,15 @@ public class FISTests
     card.CreditCardNumber = "4111111111111111";
     card.ExpiryDate = "12/30";
     card.AccountNumber = "01 & A=B+C";
-    Advanced.WebService.PaymentGateway.FIS.Domain.CCPayment payment = Advanced.WebService.PaymentGateway.FIS.Domain.CCPayment.Build(card);
+    CCPayment payment = CCPayment.Build(card);
     payment.L2GMerchantCode = "merchant";
     payment.Password = "password";
-    Advanced.WebService.PaymentGateway.Http.FIS.Submitter submitter = new Advanced.WebService.PaymentGateway.Http.FIS.Submitter
+    Submitter submitter = new Submitter
     {
       Url = TestDb.Scalar("SELECT c_url1 FROM paymentgatewayconnection WHERE portalid = 7").ToString(),
       paymentData = payment.AsNameValueCollection()
     };
-    Assert.Equal("01 & A=B+C", Advanced.WebService.PaymentGateway.FIS.Domain.Response.Build(submitter.Submit()).UserPart1);
+    Assert.Equal("01 & A=B+C", Response.Build(submitter.Submit()).UserPart1);
   }
 
   [Fact]
